@@ -1,0 +1,30 @@
+using UnityEngine;
+using System.Threading;
+using ChartboostSDK;
+
+public class CLoading : MonoBehaviour
+{
+    private float m_StartTime = 0f;
+
+    public float SplashTime = 2f;
+    private float MsecInSec = 1000f;
+
+    void Awake()
+    {
+        m_StartTime = Time.time;
+    }
+
+    void Start()
+    {
+        float SleepTime = (SplashTime - (Time.time - m_StartTime)) * MsecInSec;
+        if (SleepTime > 0)
+        {
+            Thread.Sleep((int)SleepTime);
+        }
+
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
+        GameObject.Find("MainCamera").GetComponent<Camera>().aspect = CSlotMachine.DisplayAspect;
+        Chartboost.cacheInterstitial(CBLocation.Default);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Lobby");
+    }
+}
