@@ -8,7 +8,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 #region NETWORK_INCLUDES
 using GameSparks.Api.Messages;
 using GameSparks.Core;
-using Tapjoy;
+using TapjoyUnity;
 #endregion
 
 public class CLobby : MonoBehaviour
@@ -149,7 +149,7 @@ public class CLobby : MonoBehaviour
     public void FreeCredits()
     {
         m_Audio.PlayOneShot(ButtonClick);
-        UserManager.Instance.SetPreviorsScene();
+        UserManager.Instance.SetPreviorsScene(null);
         SceneManager.LoadScene("FreeCredits");
     }
 

@@ -3,6 +3,30 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum ECardType
+{
+    CT_TWO,
+    CT_THREE,
+    CT_FOUR,
+    CT_FIVE,
+    CT_SIX,
+    CT_SEVEN,
+    CT_EIGHT,
+    CT_NINE,
+    CT_TEN,
+    CT_JACK,
+    CT_QUEEN,
+    CT_KING,
+    CT_ACE
+}
+
+public enum ERiskResult
+{
+    RR_Won,
+    RR_Lost,
+    RR_DeadHeat
+}
+
 [System.Serializable]
 public class CCardData
 {

@@ -6,6 +6,18 @@ using TMPro;
 using UnityEngine.SceneManagement;
 using CodeStage.AntiCheat.ObscuredTypes;
 
+public enum ECheckPayLinesType
+{
+    CPLT_FROM_LEFT_TO_RIGHT,
+    CPLT_FROM_RIGHT_TO_LEFT
+}
+
+public enum EEffectType
+{
+    ET_Grayscale,
+    ET_Dark
+}
+
 [RequireComponent(typeof(AudioSource))]
 public class CSlotMachine : MonoBehaviour
 {

@@ -3,10 +3,25 @@ using UnityEngine;
 
 public enum EWonType
 {
-    WT_COMMON = 0,
+    WT_BASE = 0,
     WT_BONUS,
     WT_EXTRA,
     WT_SCATTER
+}
+
+public enum ESymbolType
+{
+    ST_INVALID = -1,
+    ST_WILD = 0,
+    ST_TEN,
+    ST_JACK,
+    ST_QUEEN,
+    ST_KING,
+    ST_ACE,
+    ST_HIGH_1,
+    ST_HIGH_2,
+    ST_HIGH_3,
+    ST_HIGH_4
 }
 
 public class CSymbol : MonoBehaviour

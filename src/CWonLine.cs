@@ -15,7 +15,7 @@ public class CWonLine
         m_Symbols = _Symbols;
         m_WonType = _WonType;
         m_Audio = _Audio;
-        m_ShowTime = _WonType == EWonType.WT_LINE ? Mathf.Max(_WonClip.length, MinShowingTime) : _WonClip.length;
+        m_ShowTime = _WonType == EWonType.WT_BASE ? Mathf.Max(_WonClip.length, MinShowingTime) : _WonClip.length;
         m_WonClip = _WonClip;
     }
 

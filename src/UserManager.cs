@@ -238,9 +238,9 @@ public class UserManager : MonoBehaviour
 						return;
 					}
 
-					if ((response.ScriptData != null) && (response.ScriptData.ContainsKey("UserDayCount") == true))
+					if ((RewardDayResponse.ScriptData != null) && (RewardDayResponse.ScriptData.ContainsKey("UserDayCount") == true))
 					{
-						m_RewardDay = response.ScriptData.GetInt("UserDayCount").Value;
+						m_RewardDay = RewardDayResponse.ScriptData.GetInt("UserDayCount").Value;
 					}
 					new GetPropertyRequest().SetPropertyShortCode("Tournaments").Send( (TournamentsPropertyResponse) => 
 		             {
