@@ -97,7 +97,7 @@ namespace UnityEngine
             {
                 if (!Item.m_IsPrefab && Item.activeInHierarchy)
                 {
-                    WakeUp(Item);
+                    WakeObject(Item);
                 }
             }
         }
@@ -140,9 +140,12 @@ namespace UnityEngine
             RunRoutines();
             RunAnimationEvents();
 
-            foreach (Camera Item in LiveComponents().OfType<Camera>().ToList())
+            foreach (Camera Item in LiveComponents().OfType<Camera>().Where(x => x.isActiveAndEnabled).ToList())
             {
-                if (Item.isActiveAndEnabled) Item.gameObject.SendMessage("OnPreRender");
+                foreach (MonoBehaviour Behaviour in Item.gameObject.m_Components.OfType<MonoBehaviour>().Where(x => x.m_IsStarted && x.enabled))
+                {
+                    Invoke(Behaviour, "OnPreRender");
+                }
             }
 
             TappedLabel = m_PendingLabel;
@@ -234,7 +237,7 @@ namespace UnityEngine
 
         /// <summary>
         /// A fresh app: every object is dropped as if the process had ended (marked destroyed, no
-        /// messages sent) and the engine's statics are cleared. The registered scenes stay.
+        /// messages sent) and the engine's statics are cleared, the registered scenes too.
         /// </summary>
         public static void Reset()
         {
@@ -244,6 +247,7 @@ namespace UnityEngine
                 foreach (Component Part in Item.m_Components) Part.m_IsDestroyed = true;
             }
             m_Objects.Clear();
+            m_Scenes.Clear();
             m_Routines.Clear();
             m_AnimationEvents.Clear();
             m_DestroyQueue.Clear();
@@ -337,15 +341,20 @@ namespace UnityEngine
         {
             foreach (GameObject Item in Hierarchy(_Root).Where(x => x.activeInHierarchy).ToList())
             {
-                foreach (MonoBehaviour Behaviour in Item.m_Components.OfType<MonoBehaviour>().ToList())
+                WakeObject(Item);
+            }
+        }
+
+        private static void WakeObject(GameObject _Object)
+        {
+            foreach (MonoBehaviour Behaviour in _Object.m_Components.OfType<MonoBehaviour>().ToList())
+            {
+                if (!Behaviour.m_IsAwoken)
                 {
-                    if (!Behaviour.m_IsAwoken)
-                    {
-                        Behaviour.m_IsAwoken = true;
-                        Invoke(Behaviour, "Awake");
-                    }
-                    if (Behaviour.enabled && !Behaviour.m_IsDestroyed) Invoke(Behaviour, "OnEnable");
+                    Behaviour.m_IsAwoken = true;
+                    Invoke(Behaviour, "Awake");
                 }
+                if (Behaviour.enabled && !Behaviour.m_IsDestroyed) Invoke(Behaviour, "OnEnable");
             }
         }
 
