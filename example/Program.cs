@@ -33,12 +33,13 @@ public static class Host
 
     /// <summary>
     /// Applies the options, registers every scene, loads the server data (unless offline) and
-    /// starts the first scene.
+    /// starts the first scene ("Loading", or the one given by --scene, as the editor opens a scene).
     /// </summary>
     public static void Setup(string[] _Args)
     {
         bool isOffline = false;
         string dataDir = Path.Combine(Path.GetTempPath(), "slots-data");
+        string firstScene = "Loading";
 
         for (int i = 0; i < _Args.Length; i++)
         {
@@ -60,6 +61,10 @@ public static class Host
                     dataDir = _Args[++i];
                     break;
 
+                case "--scene":
+                    firstScene = _Args[++i];
+                    break;
+
                 default:
                     throw new ArgumentException("unknown option: " + _Args[i]);
             }
@@ -79,7 +84,7 @@ public static class Host
         }
 
         Scenes.RegisterAll();
-        Engine.LoadScene("Loading");
+        Engine.LoadScene(firstScene);
         for (int i = 0; i < StartFrames; i++)
         {
             Engine.Frame();
@@ -116,10 +121,46 @@ public static class Host
             return true;
         }
 
-        switch (parts[0])
+        string command = parts[0];
+        int index = 1;
+        float seconds = 0f;
+        KeyCode key = KeyCode.None;
+        bool isValid;
+        switch (command)
         {
             case "tap":
-                int index = parts.Length > 2 ? int.Parse(parts[2], CultureInfo.InvariantCulture) : 1;
+                isValid = parts.Length == 2 || (parts.Length == 3 && int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out index) && index > 0);
+                break;
+
+            case "key":
+                isValid = parts.Length == 2 && Enum.TryParse(parts[1], out key);
+                break;
+
+            case "wait":
+                isValid = parts.Length == 2 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
+                break;
+
+            case "pause":
+            case "resume":
+            case "show":
+            case "quit":
+                isValid = parts.Length == 1;
+                break;
+
+            default:
+                isValid = false;
+                break;
+        }
+
+        if (!isValid)
+        {
+            Print("bad command: " + _Line);
+            return true;
+        }
+
+        switch (command)
+        {
+            case "tap":
                 if (!Engine.Tap(parts[1], index))
                 {
                     Print("nothing to tap: " + parts[1]);
@@ -127,11 +168,11 @@ public static class Host
                 break;
 
             case "key":
-                Engine.Key(Enum.Parse<KeyCode>(parts[1]));
+                Engine.Key(key);
                 break;
 
             case "wait":
-                Engine.Wait(float.Parse(parts[1], CultureInfo.InvariantCulture));
+                Engine.Wait(seconds);
                 break;
 
             case "pause":
@@ -148,10 +189,6 @@ public static class Host
 
             case "quit":
                 return false;
-
-            default:
-                Print("unknown command: " + _Line);
-                return true;
         }
 
         Engine.Frame();
@@ -202,14 +239,16 @@ public static class Host
             RawImage raw = go.GetComponent<RawImage>();
             if (raw != null)
             {
-                Print("  " + go.name + ": image " + (raw.texture == null ? "none" : "\"" + raw.texture.name + "\" " + raw.texture.width + "x" + raw.texture.height));
+                Print("  " + go.name + ": image " + (raw.texture == null ? "none" : (string.IsNullOrEmpty(raw.texture.name) ? "" : "\"" + raw.texture.name + "\" ") + raw.texture.width + "x" + raw.texture.height));
             }
 
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
             if (sprite != null)
             {
                 Vector3 position = go.transform.position;
-                Print("  " + go.name + ": sprite " + (sprite.sprite == null ? "none" : sprite.sprite.name) + " at (" + Number(position.x) + ", " + Number(position.y) + ")");
+                float angle = go.transform.localEulerAngles.z;
+                Print("  " + go.name + ": sprite " + (sprite.sprite == null ? "none" : sprite.sprite.name) + " at (" + Number(position.x) + ", " + Number(position.y) + ")"
+                    + (angle == 0f ? "" : " turned " + Number(-angle % 360f) + " deg"));
             }
         }
     }
@@ -237,7 +276,7 @@ public static class Scenes
     #region Registration
 
     /// <summary>
-    /// Registers every scene builder; the order is the build index.
+    /// Registers every scene builder (call it again after Engine.Reset); the order is the build index.
     /// </summary>
     public static void RegisterAll()
     {

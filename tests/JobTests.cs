@@ -42,6 +42,11 @@ public class JobTests
         Assert.Equal("Lobby", Engine.CurrentScene);
         Assert.Contains("[Chartboost] cacheInterstitial Default", TestApp.Output);
         Assert.True(TestApp.Find<CGameSparkManager>() != null);
+
+        Engine.Wait(0.6f);
+        Assert.Equal("..", TestApp.TextOf("LockScreenDots"));
+        Engine.Wait(0.4f);
+        Assert.Equal("...", TestApp.TextOf("LockScreenDots"));
     }
 
     [Fact]
@@ -321,7 +326,7 @@ public class JobTests
         TestApp.Open("TournamentsHistory");
         Engine.Frame();
 
-        Assert.Equal(new[] { "0", "1", "2" }, Engine.Objects.Where(x => x.name == "PlaceText").Select(x => x.GetComponent<UnityEngine.UI.Text>().text));
+        Assert.Equal(new[] { "Pending", "1", "2" }, Engine.Objects.Where(x => x.name == "PlaceText").Select(x => x.GetComponent<UnityEngine.UI.Text>().text));
         Assert.StartsWith("00:", TestApp.TextOf("PrizeText"));
         TestApp.Tap("TakeButton");
         Engine.Wait(3f);

@@ -37,6 +37,9 @@ public static class LobbyScene
 
         lobby.LockScreenPanel = SceneKit.Make("LockScreenPanel", canvas);
         lobby.LockScreenPanel.AddComponent<Animator>();
+        SceneKit.Text("LockScreenText", lobby.LockScreenPanel, "Please wait");
+        CDotsAnim dots = SceneKit.Tmp("LockScreenDots", lobby.LockScreenPanel, ".").gameObject.AddComponent<CDotsAnim>();
+        dots.DotsText = dots.GetComponent<TMPro.TextMeshProUGUI>();
 
         lobby.DebugText = SceneKit.Text("DebugText", canvas);
     }

@@ -40,14 +40,16 @@ public static class Slot1Scene
     private const ESymbolType H3 = ESymbolType.ST_HIGH_3;
     private const ESymbolType H4 = ESymbolType.ST_HIGH_4;
 
-    // Reel strips of 12: every type on every reel, one or two books, no type twice in any 3 visible cells.
+    // Reel strips of 18: every type on every reel, one book each, no type twice in any 3 visible cells
+    // (so a bonus symbol counts at most once per reel). One book in 18 cells makes three or more books
+    // come about once in 28 spins, so that free games retrigger rarely enough for the bonus to end.
     private static readonly ESymbolType[][] ReelStrips =
     {
-        new ESymbolType[] { T, H1, J, W, Q, H2, K, A, H3, T, H4, Q },
-        new ESymbolType[] { J, K, W, T, H4, A, Q, H1, W, J, H2, H3 },
-        new ESymbolType[] { Q, A, H2, W, J, T, Q, H3, H1, A, H4, K },
-        new ESymbolType[] { K, H3, T, W, A, J, H1, K, Q, W, H2, H4 },
-        new ESymbolType[] { A, H4, Q, W, K, H1, T, J, H2, A, H3, K }
+        new ESymbolType[] { H2, T, A, H3, K, Q, H1, J, H2, Q, H3, K, T, W, H4, H1, J, A },
+        new ESymbolType[] { H2, H3, H4, W, T, Q, J, H3, H1, A, T, K, H2, A, Q, K, J, H1 },
+        new ESymbolType[] { K, H2, J, A, W, H1, J, K, H4, T, Q, A, H3, T, H2, H3, Q, H1 },
+        new ESymbolType[] { A, K, W, J, H1, T, H4, H3, H2, K, Q, T, J, H2, A, Q, H3, H1 },
+        new ESymbolType[] { A, Q, J, H1, T, A, H4, K, H2, H3, T, W, Q, H2, H3, K, H1, J }
     };
 
     // The 15 pay lines: the row (0 = top) on each of the 5 reels.
@@ -401,7 +403,6 @@ public static class Slot1Scene
 
             foreach (CSymbol.CPayData Data in Symbol.PayData)
             {
-                SceneKit.Tmp("PayCount", Row, Data.Count.ToString());
                 Info.m_PayDataTexts.Add(SceneKit.Tmp("PayValue" + Symbol.Prefix + "x" + Data.Count, Row));
             }
 
@@ -490,12 +491,12 @@ public static class Slot1Scene
 
         Bonus.SelectedIcon = SceneKit.Make("SelectedIcon", Panel);
         Bonus.SelectedIcon.AddComponent<SpriteRenderer>();
-        Bonus.FreeGamesText = SceneKit.Tmp("FreeGamesText", Panel, "10 FREE GAMES").gameObject;
-        Bonus.MoreFreeGamesText = SceneKit.Tmp("MoreFreeGamesText", Panel, "10 MORE FREE GAMES").gameObject;
-        Bonus.FeatureWinText = SceneKit.Tmp("FeatureWinText", Panel, "FEATURE WIN").gameObject;
+        Bonus.FreeGamesText = MakeSprite("FreeGamesText", Panel);
+        Bonus.MoreFreeGamesText = MakeSprite("MoreFreeGamesText", Panel);
+        Bonus.FeatureWinText = MakeSprite("FeatureWinText", Panel);
         Bonus.FeatureWinValueText = SceneKit.Tmp("FeatureWinValueText", Panel);
-        Bonus.PayLabel_x3 = SceneKit.Tmp("PayLabel_x3", Panel, "x3").gameObject;
-        Bonus.PayLabel_x4 = SceneKit.Tmp("PayLabel_x4", Panel, "x4").gameObject;
+        Bonus.PayLabel_x3 = MakeSprite("PayLabel_x3", Panel);
+        Bonus.PayLabel_x4 = MakeSprite("PayLabel_x4", Panel);
         Bonus.PayDataValueTexts = new List<TextMeshProUGUI>();
         for (int i = 2; i <= 5; i++)
         {
@@ -524,6 +525,13 @@ public static class Slot1Scene
         Bonus.PageSelected = SceneKit.Clip("BonusPageSelected", 0.5f);
 
         return Bonus;
+    }
+
+    private static GameObject MakeSprite(string _Name, GameObject _Parent)
+    {
+        GameObject Item = SceneKit.Make(_Name, _Parent);
+        Item.AddComponent<SpriteRenderer>().sprite = SceneKit.Sprite(_Name);
+        return Item;
     }
 
     #endregion
