@@ -22,12 +22,10 @@ namespace Facebook.Unity
         public static AccessToken CurrentAccessToken { get; internal set; }
 
         public string TokenString { get; private set; }
-        public string UserId { get; private set; }
 
-        internal AccessToken(string _TokenString, string _UserId)
+        internal AccessToken(string _TokenString)
         {
             TokenString = _TokenString;
-            UserId = _UserId;
         }
     }
 
@@ -42,7 +40,6 @@ namespace Facebook.Unity
         }
 
         private const string TestToken = "test-access-token";
-        private const string TestUserId = "100001";
 
         #endregion
 
@@ -70,7 +67,7 @@ namespace Facebook.Unity
         {
             Engine.Output("[Facebook] LogInWithReadPermissions " + string.Join(",", _Permissions) + (UserAccepts ? " accepted" : " declined"));
             IsLoggedIn = UserAccepts;
-            AccessToken.CurrentAccessToken = UserAccepts ? new AccessToken(TestToken, TestUserId) : null;
+            AccessToken.CurrentAccessToken = UserAccepts ? new AccessToken(TestToken) : null;
             if (_Callback != null)
             {
                 _Callback(new LoginResult { Cancelled = !UserAccepts });

@@ -217,11 +217,6 @@ namespace UnityEngine
             m_Positions[_Index] = _Position;
         }
 
-        public Vector3 GetPosition(int _Index)
-        {
-            return m_Positions[_Index];
-        }
-
         public void SetColors(Color _Start, Color _End)
         {
         }

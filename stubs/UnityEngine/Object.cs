@@ -317,8 +317,6 @@ namespace UnityEngine
         }
 
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
-        public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int _Index) { return m_Children[_Index]; }
 
         /// <summary>
         /// Only translation takes part: a child's world position is its parent's plus its local one.

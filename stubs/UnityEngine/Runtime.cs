@@ -192,7 +192,6 @@ namespace UnityEngine
 
         public WWW(string _Url)
         {
-            url = _Url;
             Uri Address;
             if (Uri.TryCreate(_Url, UriKind.Absolute, out Address) && Address.IsFile && File.Exists(Address.LocalPath))
             {
@@ -204,9 +203,7 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
         public string error { get; private set; }
-        public byte[] bytes { get { return m_Bytes ?? new byte[0]; } }
 
         public void LoadImageIntoTexture(Texture2D _Texture)
         {

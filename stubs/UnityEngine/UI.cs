@@ -34,14 +34,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction _Call) { m_Listeners.Add(_Call); }
-        public void RemoveListener(UnityAction _Call) { m_Listeners.Remove(_Call); }
         public void Invoke() { foreach (UnityAction Call in m_Listeners.ToList()) Call(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> _Call) { m_Listeners.Add(_Call); }
-        public void RemoveListener(UnityAction<T0> _Call) { m_Listeners.Remove(_Call); }
         public void Invoke(T0 _Arg0) { foreach (UnityAction<T0> Call in m_Listeners.ToList()) Call(_Arg0); }
     }
 }
