@@ -243,7 +243,7 @@ public static class Host
             }
 
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
-            if (sprite != null)
+            if (sprite != null && sprite.enabled)
             {
                 Vector3 position = go.transform.position;
                 float angle = go.transform.localEulerAngles.z;
