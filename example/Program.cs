@@ -65,6 +65,14 @@ public static class Host
                     firstScene = _Args[++i];
                     break;
 
+                case "--no-fill":
+                    NoFill(_Args[++i]);
+                    break;
+
+                case "--offers":
+                    Offers(_Args[++i]);
+                    break;
+
                 default:
                     throw new ArgumentException("unknown option: " + _Args[i]);
             }
@@ -88,6 +96,70 @@ public static class Host
         for (int i = 0; i < StartFrames; i++)
         {
             Engine.Frame();
+        }
+    }
+
+    /// <summary>
+    /// That ad network's stand-in does not fill; the name is the stand-in's folder.
+    /// </summary>
+    private static void NoFill(string _Network)
+    {
+        switch (_Network)
+        {
+            case "Chartboost":
+                ChartboostSDK.Chartboost.Fills = false;
+                break;
+
+            case "AdMob":
+                admob.Admob.Fills = false;
+                break;
+
+            case "AudienceNetwork":
+                AudienceNetwork.InterstitialAd.Fills = false;
+                break;
+
+            case "AppLovin":
+                AppLovin.Fills = false;
+                break;
+
+            case "UnityAds":
+                UnityEngine.Advertisements.Advertisement.Fills = false;
+                break;
+
+            case "MobFox":
+                MobFox.Fills = false;
+                break;
+
+            case "StartApp":
+                StartApp.StartAppWrapper.Fills = false;
+                break;
+
+            default:
+                throw new ArgumentException("unknown ad network: " + _Network + " (Chartboost, AdMob, AudienceNetwork, AppLovin, UnityAds, MobFox, StartApp)");
+        }
+    }
+
+    /// <summary>
+    /// The offer wall's requests fail, have no content, or never answer.
+    /// </summary>
+    private static void Offers(string _Answer)
+    {
+        switch (_Answer)
+        {
+            case "fail":
+                TapjoyUnity.TJPlacement.RequestFails = true;
+                break;
+
+            case "empty":
+                TapjoyUnity.TJPlacement.ContentAvailable = false;
+                break;
+
+            case "silent":
+                TapjoyUnity.TJPlacement.Answers = false;
+                break;
+
+            default:
+                throw new ArgumentException("unknown offers answer: " + _Answer + " (fail, empty, silent)");
         }
     }
 
