@@ -1,6 +1,6 @@
-// The rules the service jobs rest on: the tournament prize split, the wheel's reward choice, the
-// free-credit timers and panels, the more-slots sync, the ads' properties, rotation and fall-backs,
-// and the native ad request.
+// The rules the service jobs rest on: the states the server keeps, the tournament prize split (taken
+// once), the wheel's reward choice, the free-credit timers and panels, the more-slots sync, the ads'
+// properties, rotation and fall-backs, and the native ad request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,6 +88,24 @@ public class ServicesRulesTests
 
     #endregion
 
+    #region Account
+
+    // The server keeps the states the game sends, so its states no longer win over the lost credits.
+    [Fact]
+    public void CreditsLostInTheSlotStayLostAtTheNextStart()
+    {
+        TestApp.Open("Slot1");
+        TestApp.Tap("SpinButton");
+        Engine.Wait(7f);
+        int Credits = TestApp.Credits();
+
+        TestApp.Restart("Lobby");
+        Engine.Wait(2f);
+        Assert.Equal(Credits, TestApp.Credits());
+    }
+
+    #endregion
+
     #region Tournament History
 
     // TM_SMALL pays 50/30/10 % of players x 100 to places 1-3; with fewer players than prize places
@@ -116,6 +134,19 @@ public class ServicesRulesTests
         Assert.Null(TestApp.Object("TakeButton"));
         Assert.Contains("LogEvent USER_MATCH_GIVE_PRIZE Prize=" + _Prize + " Place=" + _Place + " ID=match-002", GameSparks.Core.GS.Sent);
         Assert.Equal(Credits + _Prize, TestApp.Credits());
+    }
+
+    [Fact]
+    public void TakenPrizeIsNotOfferedAgainAtTheNextReload()
+    {
+        TestApp.Open("TournamentsHistory");
+        Engine.Frame();
+        TestApp.Tap("TakeButton");
+        int Credits = TestApp.Credits();
+
+        Engine.Wait(31f);
+        Assert.Null(TestApp.Object("TakeButton"));
+        Assert.Equal(Credits, TestApp.Credits());
     }
 
     #endregion

@@ -2,13 +2,21 @@
  * Stand-in for GameSparks' GameSparks.Core.GS, the backend service. There is no server here: the
  * host loads the server's data from a JSON file (sample: Data/server.json) and every request is
  * answered at once from it. Sections: properties (by short code), events (ScriptData by event
- * key), leaderboards, account, downloadables (a file beside the data file), messages (pushed after
- * an event), updates (values an event writes into other events' answers). Every request is printed
- * and kept in Sent. With no data, or with the network off, GS.Available is false and every request
- * answers with errors.
+ * key; an entry with "By" holds one answer per value of that event attribute), leaderboards,
+ * account, downloadables (a file beside the data file), messages (pushed after an event). Every
+ * request is printed and kept in Sent. With no data, or with the network off, GS.Available is false
+ * and every request answers with errors.
+ * It keeps what the game writes, as its server would: USER_STATES_SET in the account's States
+ * entry of that AppID; the two SET_TIME events as the time since them in the GET_TIME answers
+ * (section "since", by the server's clock: the real time at start plus the game time run since);
+ * SET_MATCH_DATA's PlayerScore in the player's entry of that MatchType; USER_MATCH_GIVE_PRIZE in
+ * that match of USER_MATCH_GET_DATA. The changed data is saved as gamesparks.json in
+ * Application.persistentDataPath, and Load reads it back instead of the sample when it is there.
  */
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameSparks.Api.Messages;
 using UnityEngine;
 
@@ -18,8 +26,11 @@ namespace GameSparks.Core
     {
         #region Private Fields
 
+        private const string SavedFileName = "gamesparks.json";
+
         private static GSData m_Server;
         private static string m_Directory;
+        private static long m_ClockStart;
 
         #endregion
 
@@ -36,13 +47,15 @@ namespace GameSparks.Core
         }
 
         /// <summary>
-        /// Reads the server's data; downloadables are files in the same folder.
+        /// Reads the server's data (the one saved in the data folder, when there is one); downloadables
+        /// are files in the same folder as the given data file.
         /// </summary>
         public static void Load(string _DataFile)
         {
             Reset();
-            m_Server = GSData.Parse(File.ReadAllText(_DataFile));
+            m_Server = GSData.Parse(File.ReadAllText(File.Exists(SavedPath) ? SavedPath : _DataFile));
             m_Directory = Path.GetDirectoryName(Path.GetFullPath(_DataFile));
+            m_ClockStart = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - (long)(Time.realtimeSinceStartup * 1000f);
         }
 
         /// <summary>
@@ -100,29 +113,75 @@ namespace GameSparks.Core
         }
 
         /// <summary>
-        /// Writes the values that the data's updates give for this event into other events' answers.
+        /// The event's answer: its entry, or the entry's answer for the value of its "By" attribute;
+        /// the times since the events kept in "since" are written into it. Null when there is none.
         /// </summary>
-        internal static void ApplyUpdates(string _EventKey)
+        internal static GSData EventAnswer(string _EventKey, Dictionary<string, string> _Attributes)
         {
-            GSData Updates = Section("updates").GetGSData(_EventKey);
-            if (Updates == null)
+            GSData Answer = Section("events").GetGSData(_EventKey);
+            string By = (Answer == null) ? null : Answer.GetString("By");
+            if (By != null)
             {
-                return;
+                Answer = Answer.GetGSData(_Attributes[By]);
             }
 
-            foreach (KeyValuePair<string, object> Target in Updates.BaseData)
+            GSData Since = Section("since").GetGSData(_EventKey);
+            if (Answer != null && Since != null)
             {
-                GSData Answer = Section("events").GetGSData(Target.Key);
-                if (Answer == null)
+                foreach (KeyValuePair<string, object> Field in Since.BaseData)
                 {
-                    Answer = new GSData();
-                    Section("events").BaseData[Target.Key] = Answer;
-                }
-                foreach (KeyValuePair<string, object> Field in ((GSData)Target.Value).BaseData)
-                {
-                    Answer.BaseData[Field.Key] = Field.Value;
+                    Answer.BaseData[Field.Key] = Clock - (long)Field.Value;
                 }
             }
+            return Answer;
+        }
+
+        /// <summary>
+        /// Keeps what the event writes into the server's data and saves it; other events write nothing.
+        /// </summary>
+        internal static void Keep(string _EventKey, Dictionary<string, string> _Attributes)
+        {
+            switch (_EventKey)
+            {
+                case "USER_STATES_SET":
+                    GSData State = Entry(Account.GetGSData("ScriptData"), "States", "AppID", _Attributes["AppID"]);
+                    foreach (string Name in new[] { "Credits", "LinesCount", "BetIndex", "WinSum" })
+                    {
+                        State.BaseData[Name] = long.Parse(_Attributes[Name]);
+                    }
+                    break;
+
+                case "USER_FREE_CREDITS_EVERY_HOUR_SET_TIME":
+                    KeepTime("USER_FREE_CREDITS_EVERY_HOUR_GET_TIME", "EveryHourDeltaTime");
+                    break;
+
+                case "USER_FREE_CREDITS_FORTUNE_SET_SPIN_TIME":
+                    KeepTime("USER_FREE_CREDITS_FORTUNE_GET_SPIN_TIME", "FortuneSpinDeltaTime");
+                    break;
+
+                case "SET_MATCH_DATA":
+                    GSData Player = Entry(EventAnswer(_EventKey, _Attributes), "Players", "PlayerFBID", _Attributes["PlayerFBID"]);
+                    Player.BaseData["PlayerName"] = _Attributes["PlayerName"];
+                    Player.BaseData["PlayerScore"] = long.Parse(_Attributes["PlayerScore"]);
+                    break;
+
+                case "USER_MATCH_GIVE_PRIZE":
+                    GSData Match = Section("events").GetGSData("USER_MATCH_GET_DATA").GetGSDataList("Matches").FirstOrDefault(x => x.GetString("ID") == _Attributes["ID"]);
+                    if (Match == null)
+                    {
+                        return;
+                    }
+                    Match.BaseData["IsPrizeGot"] = 1L;
+                    Match.BaseData["Place"] = long.Parse(_Attributes["Place"]);
+                    Match.BaseData["Prize"] = long.Parse(_Attributes["Prize"]);
+                    break;
+
+                default:
+                    return;
+            }
+
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(SavedPath, m_Server.ToJson());
         }
 
         /// <summary>
@@ -143,6 +202,49 @@ namespace GameSparks.Core
             {
                 MatchFoundMessage.Listener(Pushed);
             }
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private static string SavedPath
+        {
+            get { return Path.Combine(Application.persistentDataPath, SavedFileName); }
+        }
+
+        /// <summary>
+        /// The server's clock in milliseconds: the real time at Load plus the game time run since.
+        /// </summary>
+        private static long Clock
+        {
+            get { return m_ClockStart + (long)(Time.realtimeSinceStartup * 1000f); }
+        }
+
+        /// <summary>
+        /// From now on the event's answers give the milliseconds since now in that field.
+        /// </summary>
+        private static void KeepTime(string _EventKey, string _Field)
+        {
+            GSData Times = Section("since").GetGSData(_EventKey) ?? new GSData();
+            Times.BaseData[_Field] = Clock;
+            Section("since").BaseData[_EventKey] = Times;
+        }
+
+        /// <summary>
+        /// The entry of the list whose field has that value, added with only that field when missing.
+        /// </summary>
+        private static GSData Entry(GSData _Owner, string _List, string _Field, string _Value)
+        {
+            List<object> Entries = (List<object>)_Owner.BaseData[_List];
+            GSData Found = Entries.OfType<GSData>().FirstOrDefault(x => x.GetString(_Field) == _Value);
+            if (Found == null)
+            {
+                Found = new GSData();
+                Found.BaseData[_Field] = _Value;
+                Entries.Add(Found);
+            }
+            return Found;
         }
 
         #endregion

@@ -1,7 +1,7 @@
 /*
  * Stand-in for GameSparks' GameSparks.Core.GSData: a JSON object as the backend sends it.
  * JSON booleans are kept as bool, integers as long, other numbers as double, objects as GSData,
- * arrays as List<object>. The typed getters answer null for a missing key.
+ * arrays as List<object>. The typed getters answer null for a missing key. ToJson writes it back.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -98,6 +98,11 @@ namespace GameSparks.Core
             }
         }
 
+        internal string ToJson()
+        {
+            return JsonSerializer.Serialize(ToPlain(this), new JsonSerializerOptions { WriteIndented = true });
+        }
+
         #endregion
 
         #region Private Methods
@@ -106,6 +111,17 @@ namespace GameSparks.Core
         {
             object Value;
             return m_Data.TryGetValue(_Name, out Value) ? Value : null;
+        }
+
+        private static object ToPlain(object _Value)
+        {
+            GSData Data = _Value as GSData;
+            if (Data != null)
+            {
+                return Data.BaseData.ToDictionary(x => x.Key, x => ToPlain(x.Value));
+            }
+            List<object> Values = _Value as List<object>;
+            return (Values == null) ? _Value : Values.Select(ToPlain).ToList();
         }
 
         private static object FromJson(JsonElement _Element)

@@ -77,13 +77,13 @@ namespace GameSparks.Api.Requests
     }
 
     /// <summary>
-    /// An event without an entry in the server data answers an empty ScriptData. The event's
-    /// updates are applied before it is answered; its message is pushed after the answer.
+    /// An event without an answer in the server data answers an empty ScriptData. What the event
+    /// writes is kept before it is answered; its message is pushed after the answer.
     /// </summary>
     public class LogEventRequest : GSTypedRequest<LogEventResponse>
     {
         private string m_EventKey;
-        private List<string> m_Attributes = new List<string>();
+        private List<KeyValuePair<string, string>> m_Attributes = new List<KeyValuePair<string, string>>();
 
         public LogEventRequest SetEventKey(string _EventKey)
         {
@@ -103,19 +103,20 @@ namespace GameSparks.Api.Requests
 
         public LogEventRequest SetEventAttribute(string _Name, string _Value)
         {
-            m_Attributes.Add(_Name + "=" + _Value);
+            m_Attributes.Add(new KeyValuePair<string, string>(_Name, _Value ?? string.Empty));
             return this;
         }
 
         protected override string Describe()
         {
-            return string.Join(" ", new[] { "LogEvent", m_EventKey }.Concat(m_Attributes));
+            return string.Join(" ", new[] { "LogEvent", m_EventKey }.Concat(m_Attributes.Select(x => x.Key + "=" + x.Value)));
         }
 
         protected override LogEventResponse Answer()
         {
-            GS.ApplyUpdates(m_EventKey);
-            return new LogEventResponse { ScriptData = GS.Section("events").GetGSData(m_EventKey) ?? new GSData() };
+            Dictionary<string, string> Attributes = m_Attributes.ToDictionary(x => x.Key, x => x.Value);
+            GS.Keep(m_EventKey, Attributes);
+            return new LogEventResponse { ScriptData = GS.EventAnswer(m_EventKey, Attributes) ?? new GSData() };
         }
 
         protected override void AfterAnswer()
