@@ -1,6 +1,6 @@
-// The rules the service jobs rest on: the tournament prize split, the wheel's reward choice, the
-// free-credit timers and panels, the more-slots sync, the ads' properties, rotation and fall-backs,
-// and the native ad request.
+// The rules the service jobs rest on: the tournament type tabs, the tournament prize split, the
+// wheel's reward choice, the free-credit timers and panels, the more-slots sync, the ads' properties,
+// rotation and fall-backs, and the native ad request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -84,6 +84,24 @@ public class ServicesRulesTests
     private static string Shown(params string[] _Prefixes)
     {
         return string.Join(" ", TestApp.Output.Where(x => _Prefixes.Any(x.StartsWith)).Select(x => x.Substring(1, x.IndexOf(']') - 1) + (x.EndsWith("(no fill)") ? "!" : string.Empty)));
+    }
+
+    #endregion
+
+    #region Tournaments Menu
+
+    // The type toggles are tabs in one group: one tap switches the page, and the one on stays on.
+    [Fact]
+    public void TournamentTypeTogglesAreTabsInOneGroup()
+    {
+        TestApp.Open("TournamentsMenu");
+        Engine.Wait(0.5f);
+        TestApp.Tap("TournamentToggle", 2);
+        TestApp.Tap("TournamentToggle", 1);
+        Assert.Equal("Duel", TestApp.TextOf("PlankNameText"));
+
+        TestApp.Tap("TournamentToggle", 1);
+        Assert.Equal(new[] { true, false, false, false }, Engine.Objects.Where(x => x.name == "TournamentToggle").Select(x => x.GetComponent<UnityEngine.UI.Toggle>().isOn));
     }
 
     #endregion

@@ -1,5 +1,6 @@
 // The rules the slot jobs rest on: pay lines with wilds and the book's scatter, the line cells and
-// outline crossings, the credits limits, the risk results and the bonus icon's expansion pay.
+// outline crossings, the credits limits, the risk results, the bonus icon's expansion pay and the base
+// UI hidden in free games.
 using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -206,8 +207,22 @@ public class SlotRulesTests
         PutGrid(Slot, _Grid);
         Engine.Wait(5f);
 
-        Assert.Equal(_Win.ToString(), TestApp.TextOf("WinText"));
+        Assert.Equal(_Win.ToString(), TestApp.TextOf("BonusWinText"));
         Assert.Empty(Engine.Errors);
+    }
+
+    // The base UI's animator state leaves it inactive in free games; it is back after the feature win.
+    [Fact]
+    public void BaseButtonsAreGoneInFreeGamesAndBackAfterTheFeatureWin()
+    {
+        CSlotMachine Slot = OpenSlot(1000, 3, 1, ESymbolType.ST_HIGH_1);
+        Assert.Null(TestApp.Object("SpinButton"));
+
+        Engine.Wait(15f);
+        Assert.False(Slot.IsBonusGameActive());
+        TestApp.Tap("TakeButton");
+        TestApp.Tap("SpinButton");
+        Assert.Equal(994, TestApp.Credits());
     }
 
     #endregion

@@ -1,4 +1,5 @@
-// The host's builder of the "Leaderboard" scene: total/daily/weekly/monthly pages and the player's rank.
+// The host's builder of the "Leaderboard" scene: total/daily/weekly/monthly toggles in a toggle group,
+// their pages and the player's rank.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -32,6 +33,11 @@ public static class LeaderboardScene
             TypeToggle("WeeklyToggle", canvas, leaderboard.OnWeeklyButtonClick, false),
             TypeToggle("MonthlyToggle", canvas, leaderboard.OnMonthlyButtonClick, false),
         };
+        ToggleGroup typeGroup = SceneKit.Add<ToggleGroup>("LeaderboardTypeGroup", canvas);
+        foreach (Toggle toggle in leaderboard.LeaderboardTypeButtons)
+        {
+            toggle.group = typeGroup;
+        }
 
         leaderboard.LeaderboardPages = new List<ScrollRect>
         {

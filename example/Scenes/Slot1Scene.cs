@@ -297,7 +297,11 @@ public static class Slot1Scene
     private static GameObject BuildBaseUI(GameObject _Ui, CSlotMachine _Slot)
     {
         GameObject BaseUIGroup = SceneKit.Make("BaseUIGroup", _Ui);
-        BaseUIGroup.AddComponent<Animator>();
+        RuntimeAnimatorController BaseUIController = new RuntimeAnimatorController();
+        BaseUIController.name = "BaseUIAnim";
+        BaseUIController.AddInactiveEnd("BaseUIAnimFadeOut", 0.5f);
+        BaseUIController.AddInactiveEnd("BaseUIAnimInvisible", 0f);
+        BaseUIGroup.AddComponent<Animator>().runtimeAnimatorController = BaseUIController;
 
         _Slot.BaseUIPanelImage = SceneKit.Image("BaseUIPanelImage", BaseUIGroup);
         _Slot.BaseUIPanelImage.sprite = SceneKit.Sprite("BaseUIPanel");
@@ -328,6 +332,7 @@ public static class Slot1Scene
         _Slot.RiskButton.image.sprite = _Slot.RiskButtonEnabledSprite;
 
         _Slot.StopSpinButton.gameObject.SetActive(false);
+        _Slot.AutoButton.gameObject.SetActive(false);
         _Slot.StopAutoButton.gameObject.SetActive(false);
         _Slot.RiskButton.gameObject.SetActive(false);
         _Slot.CloseRiskButton.gameObject.SetActive(false);
@@ -418,6 +423,7 @@ public static class Slot1Scene
 
         Menu.CloseButton = SceneKit.Button("CloseButton", MenuObject, Menu.HideMenu);
         Menu.NextButton = SceneKit.Button("NextButton", MenuObject, Menu.OnNextButtonClick);
+        SceneKit.Button("MenuButton", MenuObject, Menu.OnMenuButtonClick);
 
         GameObject GameOver = SceneKit.Make("GameOverMenuPanel", MenuObject);
         GameOver.AddComponent<Image>().sprite = SceneKit.Sprite("GameOverMenuPanel");

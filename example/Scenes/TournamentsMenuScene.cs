@@ -1,6 +1,7 @@
 // The host's builder of the "TournamentsMenu" scene: what the engine's scene file and inspector hold for
-// the tournaments menu (player panel, one toggle and one page per tournament type, the entry-cost plank
-// prefab with its buttons bound inside it, History and Back). Art is blank placeholders.
+// the tournaments menu (player panel, one toggle per tournament type in one toggle group and one page per
+// type, the entry-cost plank prefab with its buttons bound inside it, History and Back). Art is blank
+// placeholders.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,10 +35,12 @@ public static class TournamentsMenuScene
 
         Menu.TournamentTypeButtons = new List<Toggle>();
         Menu.TournamentPages = new List<RectTransform>();
+        ToggleGroup TypeGroup = SceneKit.Add<ToggleGroup>("TournamentTypeGroup", Ui);
         for (int i = 0; i < TournamentTypesCount; i++)
         {
             Toggle TypeToggle = SceneKit.Toggle("TournamentToggle", Ui);
             TypeToggle.isOn = false;
+            TypeToggle.group = TypeGroup;
             TypeToggle.gameObject.SetActive(false);
             Menu.TournamentTypeButtons.Add(TypeToggle);
 

@@ -2,7 +2,8 @@
  * Stand-in for Unity's built-in components and assets that the game's scripts use (Camera, Canvas,
  * AudioSource, AudioClip, Animator, SpriteRenderer, LineRenderer, BoxCollider2D, Sprite, Material,
  * Texture2D). No rendering, physics or sound: they keep their state, audio plays for the clip's
- * length in game time, and an Animator sends a state's animation events.
+ * length in game time, and an Animator sends a state's animation events and, for a state that ends
+ * so, leaves its object inactive when the state has played.
  */
 using System;
 using System.Collections.Generic;
@@ -93,7 +94,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Holds, per state, the animation events (time, method) that the host sets.
+    /// Holds, per state, the animation events (time, method) that the host sets, and the states that
+    /// leave their object inactive when played (as a clip's active curve does).
     /// </summary>
     public class RuntimeAnimatorController : Object
     {
@@ -104,6 +106,14 @@ namespace UnityEngine
             m_Events.Add(new KeyValuePair<string, KeyValuePair<float, string>>(_State, new KeyValuePair<float, string>(_Time, _Method)));
         }
 
+        /// <summary>
+        /// The state leaves its object inactive when it has played for _Length seconds.
+        /// </summary>
+        public void AddInactiveEnd(string _State, float _Length)
+        {
+            AddEvent(_State, _Length, null);
+        }
+
         internal IEnumerable<KeyValuePair<float, string>> GetEvents(string _State)
         {
             return m_Events.Where(x => x.Key == _State).Select(x => x.Value);
@@ -112,7 +122,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Records the triggers set and the state played; playing a state sends its animation events at
-    /// their times divided by speed.
+    /// their times divided by speed (and leaves the object inactive at a state's inactive end).
     /// </summary>
     public class Animator : Behaviour
     {

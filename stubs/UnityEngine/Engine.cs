@@ -529,7 +529,9 @@ namespace UnityEngine
                 m_AnimationEvents.Remove(Event);
                 if (Event.m_Animator && Event.m_Animator.gameObject.activeInHierarchy)
                 {
-                    Event.m_Animator.gameObject.SendMessage(Event.m_Method);
+                    // No method: the state's end leaves the object inactive.
+                    if (Event.m_Method == null) Event.m_Animator.gameObject.SetActive(false);
+                    else Event.m_Animator.gameObject.SendMessage(Event.m_Method);
                 }
             }
         }

@@ -1,6 +1,7 @@
 /*
  * Stand-in for Unity's UI package (UnityEngine.UI) and events (UnityEngine.Events): the controls
- * keep their state; a Button's onClick and a Toggle's onValueChanged call their listeners.
+ * keep their state; a Button's onClick and a Toggle's onValueChanged call their listeners; a
+ * ToggleGroup keeps one of its toggles on.
  */
 using System;
 using System.Collections.Generic;
@@ -99,20 +100,31 @@ namespace UnityEngine.UI
         private bool m_IsOn;
 
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
 
         /// <summary>
-        /// Fires onValueChanged when the value changes.
+        /// Fires onValueChanged when the value changes. In a group, turning it on turns the others
+        /// off, and the one on stays on.
         /// </summary>
         public bool isOn
         {
             get { return m_IsOn; }
             set
             {
-                if (m_IsOn == value) return;
+                if (m_IsOn == value || (!value && group != null && !group.Toggles.Any(x => x != this && x.isOn))) return;
                 m_IsOn = value;
+                if (value && group != null)
+                {
+                    foreach (Toggle Item in group.Toggles.Where(x => x != this).ToList()) Item.isOn = false;
+                }
                 onValueChanged.Invoke(value);
             }
         }
+    }
+
+    public class ToggleGroup : Behaviour
+    {
+        internal IEnumerable<Toggle> Toggles { get { return Engine.LiveComponents().OfType<Toggle>().Where(x => x.group == this); } }
     }
 
     public class ScrollRect : Behaviour
