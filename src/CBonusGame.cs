@@ -154,7 +154,7 @@ public class CBonusGame : MonoBehaviour
 
     public int GetRandomBonusIconIndex()
     {
-        return UnityEngine.Random.Range(0, AllIcons.Count - 1);
+        return UnityEngine.Random.Range(0, AllIcons.Count);
     }
 
     void Update()

@@ -99,7 +99,7 @@ public class CCard : MonoBehaviour
         }
 
         if (m_OpeningTime < m_OpeningTimeout) {
-            var scalex = -Mathf.Sin(m_OpeningTime / m_OpeningTimeout * Mathf.PI) + 1;
+            var scalex = (-Mathf.Sin(m_OpeningTime / m_OpeningTimeout * Mathf.PI) + 1) * m_BaseScale.x;
             transform.localScale = new Vector3(scalex, m_BaseScale.y, 1);
         } else {
             transform.localScale = m_BaseScale;

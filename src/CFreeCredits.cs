@@ -234,13 +234,15 @@ public class CFreeCredits: MonoBehaviour
     {
         m_Audio.PlayOneShot(ButtonClick);
 
-        AddCredits(m_EveryHourReward);
+        EveryHourButton.interactable = false;
         new GameSparks.Api.Requests.LogEventRequest().SetEventKey("USER_FREE_CREDITS_EVERY_HOUR_SET_TIME").Send((response) => 
         {
             if (response.HasErrors)
             {
+                EveryHourButton.interactable = true;
                 return;
             }
+            AddCredits(m_EveryHourReward);
             UpdateEveryHourButtonState();
         });
     }

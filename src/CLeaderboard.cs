@@ -151,6 +151,9 @@ public class CLeaderboard : MonoBehaviour
                     return;
                 }
 
+                UserLeaderboardPlaceText.text = string.Empty;
+                UserLeaderboardNameText.text = string.Empty;
+                UserLeaderboardScoreText.text = string.Empty;
                 foreach (var PlayerEntry in AroundMeResponse.Data)
                 {
                     if (PlayerEntry.UserId != UserManager.Instance.GetID())

@@ -1,5 +1,5 @@
 using UnityEngine;
-using System.Threading;
+using System.Collections;
 using ChartboostSDK;
 
 public class CLoading : MonoBehaviour
@@ -14,12 +14,12 @@ public class CLoading : MonoBehaviour
         m_StartTime = Time.time;
     }
 
-    void Start()
+    IEnumerator Start()
     {
         float SleepTime = (SplashTime - (Time.time - m_StartTime)) * MsecInSec;
         if (SleepTime > 0)
         {
-            Thread.Sleep((int)SleepTime);
+            yield return new WaitForSeconds(SleepTime / MsecInSec);
         }
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;

@@ -71,9 +71,17 @@ public class CMoreSlots : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/moreslots.dat"))
         {
             BinaryFormatter bf      = new BinaryFormatter();
-            FileStream      file    = File.Open(Application.persistentDataPath + "/moreslots.dat", FileMode.Open);
-            this.StoreMoreSlotList  = (List<StoreMoreSlotRec>) bf.Deserialize(file);
-            file.Close();
+            using (FileStream file  = File.Open(Application.persistentDataPath + "/moreslots.dat", FileMode.Open))
+            {
+                try
+                {
+                    this.StoreMoreSlotList  = (List<StoreMoreSlotRec>) bf.Deserialize(file);
+                }
+                catch (Exception e)
+                {
+                    Debug.Log("ERROR LOAD FILE moreslots.dat " + e.Message);
+                }
+            }
         }
 
         this.RequestGameSparkData();
@@ -180,6 +188,7 @@ public class CMoreSlots : MonoBehaviour
 
                 if (    MainStoreRec.Name           != NewRec.Name
                     ||  MainStoreRec.Active         != NewRec.Active
+                    ||  MainStoreRec.AppId          != NewRec.AppId
                     ||  MainStoreRec.FileNameKey    != NewRec.FileNameKey
                     ||  MainStoreRec.NetUrl         != NewRec.NetUrl
                     ||  MainStoreRec.PicUrl         != NewRec.PicUrl)
@@ -259,6 +268,8 @@ public class CMoreSlots : MonoBehaviour
         {
             byte[] bytes = texture.EncodeToPNG();
             File.WriteAllBytes(storeFileName, bytes);
+            SelectedSlotRec.PicUrl = SourceUrl;
+            this.SavStoreMoreSlotList();
         }
         else
         {
@@ -367,9 +378,7 @@ public class CMoreSlots : MonoBehaviour
 
                         if (bNeedLoadPic)
                         {
-                            SelectedSlotRec.PicUrl = response_file.Url;
-                            this.SavStoreMoreSlotList();
-                            StartCoroutine(this.NeedLoadImageFromGameSpark());
+                            StartCoroutine(this.NeedLoadImageFromGameSpark(response_file.Url));
                         }
                         else
                         {
@@ -389,10 +398,10 @@ public class CMoreSlots : MonoBehaviour
         }
     }
 
-    private IEnumerator NeedLoadImageFromGameSpark()
+    private IEnumerator NeedLoadImageFromGameSpark(string PicUrl)
     {
         yield return StartCoroutine(this.LoadOneImageFromGamepark(
-            SelectedSlotRec.PicUrl, Application.persistentDataPath + "/" + SelectedSlotRec.FileNameKey + ".pc"));
+            PicUrl, Application.persistentDataPath + "/" + SelectedSlotRec.FileNameKey + ".pc"));
         this.LoadImageFromFile();
     }
 
@@ -406,6 +415,7 @@ public class CMoreSlots : MonoBehaviour
             byte[] bytes    = File.ReadAllBytes(DestFileName);
             Texture2D tex   = new Texture2D(2,2);
             tex.LoadImage(bytes);
+            UnityEngine.Object.Destroy(ScreenSlotImage.texture);
             ScreenSlotImage.texture = tex;
             ScreenSlotImage.texture.wrapMode = TextureWrapMode.Clamp;
         }

@@ -43,7 +43,7 @@ public class CSingleton<T> : MonoBehaviour where T : MonoBehaviour
 
     #region Editor methods
 
-    public void OnApplicationQuitting()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }   

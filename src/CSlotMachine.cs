@@ -1438,6 +1438,7 @@ public class CSlotMachine : MonoBehaviour
                 BonusReels.Add(new Vector2(ReelIndex, SymbolIndex));
                 BonusIcons.Add(BonusIcon);
                 BonusIndices.Add(ReelIndex);
+                break;
             }
         }
 
@@ -1605,6 +1606,10 @@ public class CSlotMachine : MonoBehaviour
     {
         TakeButton.interactable = true;
         RiskButton.interactable = true;
+        if (m_IsWaitingEnabled)
+        {
+            return;
+        }
         m_IsWaitingEnabled = true;
 
         PlayWaitingEffect();

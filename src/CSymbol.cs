@@ -77,6 +77,7 @@ public class CSymbol : MonoBehaviour
 
     private float BaseOrder = 1000f;
     private float m_ReversScrollSpeed = 2.5f;
+    private float m_ScrollFrameRate = 40f; // m_ScrollSpeed is the step of one frame at the slot's frame rate
     private int m_ShiftedCellsToRamdomized = 20;
     private string m_StateName = "Base";
 
@@ -312,7 +313,7 @@ public class CSymbol : MonoBehaviour
 
                 if (m_ScrollTime < m_MaxScrollTime)
                 {
-                    float deltaTime = Mathf.Sin(m_ScrollTime / m_MaxScrollTime * Mathf.PI) * m_ScrollSpeed;
+                    float deltaTime = Mathf.Sin(m_ScrollTime / m_MaxScrollTime * Mathf.PI) * m_ScrollSpeed * Time.deltaTime * m_ScrollFrameRate;
                     transform.position += Vector3.down * deltaTime;
 
                     float offset = transform.position.y - m_FinishPositionY;

@@ -115,6 +115,8 @@ public class CTournamentGame : MonoBehaviour {
 
     public void CreateMatch()
     {
+        if (!m_IsActive) return;
+
         new LogEventRequest().SetEventKey("CREATE_MATCH")
             .SetEventAttribute("MatchShortCode", m_TournamentType)
             .SetEventAttribute("Skill", m_EntryCost ).Send((MatchResponse) =>
@@ -312,6 +314,12 @@ public class CTournamentGame : MonoBehaviour {
                     } );
 
         m_IsActive = false;
+        MatchFoundMessage.Listener = null;
+    }
+
+    private void OnDestroy()
+    {
+        MatchFoundMessage.Listener = null;
     }
    
 

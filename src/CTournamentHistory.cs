@@ -220,7 +220,10 @@ public class CTournamentHistory : MonoBehaviour
                                    .SetEventAttribute("MatchID", ID)
                                    .Send((MatchResponse) => {
                                         if (MatchResponse.HasErrors)
+                                        {
+                                            OnTreatedMatchesRequest();
                                             return;
+                                        }
 
                                         int PlayerPlace = 0;
                                         int PlayerPrize = 0;

@@ -228,6 +228,9 @@ public class UserManager : MonoBehaviour
 			        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("BetIndex", PlayerBetIndex);
                     CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("WinSum", PlayerWinSum);
 			        CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.Save();
+                    m_LinesCount = PlayerLinesCount;
+                    m_BetIndex = PlayerBetIndex;
+                    m_WinSum = PlayerWinSum;
                     
                 }
 				new LogEventRequest().SetEventKey("USER_ENTRY_GET_TIME").Send((RewardDayResponse) => 
@@ -594,7 +597,9 @@ public class UserManager : MonoBehaviour
 			return null;
 		}
 
-		return m_TournamentsData [_Type];
+		CTournamentData TournamentData;
+		m_TournamentsData.TryGetValue(_Type, out TournamentData);
+		return TournamentData;
 	}
 
 	public CCurrentTournamentData GetCurrentTournament ()
@@ -627,9 +632,15 @@ public class UserManager : MonoBehaviour
 			
 			Texture2D tempPic = new Texture2D(25, 25);
 			www.LoadImageIntoTexture(tempPic);
+			bool hasError = (www.error != null);
+			www.Dispose();
+			if (hasError)
+			{
+				yield break;
+			}
 			
 			Sprite Avatar = Sprite.Create(tempPic, new Rect(0.0f, 0.0f, tempPic.width, tempPic.height), new Vector2(0.5f, 0.5f), 100.0f);
-			m_CasheAvatars.Add (_FBId, Avatar);
+			m_CasheAvatars[_FBId] = Avatar;
 			_Callback (Avatar);
 	}
 

@@ -38,6 +38,8 @@ public class JobTests
     public void Start_WaitsOutTheSplashCachesTheInterstitialAndOpensTheLobby()
     {
         TestApp.Start("Loading");
+        Assert.Equal("Loading", Engine.CurrentScene);
+        Engine.Wait(2f);
 
         Assert.Equal("Lobby", Engine.CurrentScene);
         Assert.Contains("[Chartboost] cacheInterstitial Default", TestApp.Output);
@@ -98,7 +100,7 @@ public class JobTests
     {
         TestApp.Start("Loading", "--offline");
         ObscuredPrefs.SetInt("Credits", 0);
-        Engine.Wait(2f);
+        Engine.Wait(4f);
 
         Assert.False(TestApp.IsInteractable("PlayButton"));
     }
@@ -281,6 +283,12 @@ public class JobTests
         Engine.Wait(7f);
         Assert.Equal("49", TestApp.TextOf("TournamentSpinLeftText"));
         Assert.Contains(TestApp.Sent("LogEvent USER_MATCH_SET_DATA"), x => x.Contains("SpinCount=49"));
+
+        // A match found after the player has left the slot changes nothing.
+        Slot().ExitToLobby();
+        Engine.Wait(1.5f);
+        GameSparks.Api.Messages.MatchFoundMessage.Listener?.Invoke(new GameSparks.Api.Messages.MatchFoundMessage("match-200"));
+        Assert.Single(TestApp.Sent("LogEvent USER_MATCH_DELETE"));
     }
 
     [Fact]
@@ -461,7 +469,7 @@ public class JobTests
         Engine.Frame();
         Engine.Frame();
         Assert.Equal(2, TestApp.Output.Count(x => x.StartsWith("[StartApp] removeBanner")));
-        Assert.Equal("Lobby", Engine.CurrentScene);
+        Assert.Equal("Loading", Engine.CurrentScene);
     }
 
     [Fact]

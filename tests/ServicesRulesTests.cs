@@ -227,6 +227,24 @@ public class ServicesRulesTests
         Assert.False(TestApp.IsInteractable("EveryHourButton"));
     }
 
+    // With the network gone the server keeps no time, so no reward; the button can be tapped again.
+    [Fact]
+    public void HourlyBonusIsGivenOnlyWhenTheServerKeepsItsTime()
+    {
+        Go("FreeCredits", () => { });
+        int Credits = TestApp.Credits();
+
+        Application.internetReachability = NetworkReachability.NotReachable;
+        TestApp.Tap("EveryHourButton");
+        Assert.Equal(Credits, TestApp.Credits());
+        Assert.True(TestApp.IsInteractable("EveryHourButton"));
+
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        TestApp.Tap("EveryHourButton");
+        Assert.Equal(Credits + 100, TestApp.Credits());
+        Assert.False(Engine.Tap("EveryHourButton", 1));
+    }
+
     // A failed request and an empty answer show their panel at once; with no answer the placement
     // is asked twice more, 5 seconds apart, then the failure panel shows.
     [Theory]
@@ -269,6 +287,16 @@ public class ServicesRulesTests
         Assert.Equal(new[] { true, true, false, true }, Saved.Select(x => x.Active));
         Assert.False(File.Exists(Pc("PIC_OLD_REELS")) || File.Exists(Pc("PIC_GONE_REELS")));
         Assert.Equal("1 / 2", TestApp.TextOf("NumCurrentSlotText"));
+    }
+
+    // A saved list that can't be read is closed and written again from the server's.
+    [Fact]
+    public void MoreSlotsStartsOverFromASavedListItCannotRead()
+    {
+        Go("MoreSlots", () => File.WriteAllBytes(MoreSlotsFile(), new byte[] { 1, 2, 3 }));
+
+        Assert.Equal("1 / 2", TestApp.TextOf("NumCurrentSlotText"));
+        Assert.Equal(4, LoadMoreSlots().Count);
     }
 
     // The first slot's picture: kept from the cache when its URL is the server's, downloaded when the

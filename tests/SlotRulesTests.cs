@@ -1,6 +1,6 @@
-// The rules the slot jobs rest on: pay lines with wilds and the book's scatter, the line cells and
-// outline crossings, the credits limits, the risk results, the bonus icon's expansion pay and the base
-// UI hidden in free games.
+// The rules the slot jobs rest on: reels that scroll by game time, pay lines with wilds and the
+// book's scatter, the line cells and outline crossings, the credits limits, the risk results, the
+// bonus icon's expansion pay and the base UI hidden in free games.
 using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -66,6 +66,37 @@ public class SlotRulesTests
         _Slot.OnSymbolStopped(0, 0, null);
         Engine.Wait(1f);
         Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>
+    /// The symbol types on the grid as the reels reported them, rows top to bottom, one letter per reel.
+    /// </summary>
+    private static string Grid(CSlotMachine _Slot)
+    {
+        CSymbol[,] Symbols = (CSymbol[,])typeof(CSlotMachine).GetField("m_Symbols", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_Slot);
+        return string.Join("/", Enumerable.Range(0, CSlotMachine.SymbolsCount).Select(Row => new string(Enumerable.Range(0, CSlotMachine.ReelsCount)
+            .Select(Reel => Letters[(int)Symbols[Reel, CSlotMachine.SymbolsCount - 1 - Row].GetSymbolType()]).ToArray())));
+    }
+
+    #endregion
+
+    #region Spin
+
+    // The reels scroll by game time: the same spin lands on the same grid at half the frame rate.
+    [Fact]
+    public void SpinLandsOnTheSameGridAtAnyFrameRate()
+    {
+        string[] Grids = new[] { 40, 20 }.Select(FrameRate =>
+        {
+            CSlotMachine Slot = OpenSlot(1000, 3, 1);
+            Application.targetFrameRate = FrameRate;
+            UnityEngine.Random.InitState(7);
+            TestApp.Tap("SpinButton");
+            Engine.Wait(8f);
+            return Grid(Slot);
+        }).ToArray();
+
+        Assert.Equal(Grids[0], Grids[1]);
     }
 
     #endregion
@@ -189,10 +220,12 @@ public class SlotRulesTests
     #region Bonus Game
 
     // In a free game the bonus icon on N reels pays cost(N) x bet on each of the 3 lines:
-    // H1 on 2 reels 5 x 2 x 3, on 3 reels 30 x 2 x 3; the ace needs 3 reels.
+    // H1 on 2 reels 5 x 2 x 3 (twice on one reel counts that reel once), on 3 reels 30 x 2 x 3;
+    // the ace needs 3 reels.
     [Theory]
     [InlineData(ESymbolType.ST_HIGH_1, "1JQKA/TJQK1/TJQKA", 30)]
     [InlineData(ESymbolType.ST_HIGH_1, "1JQKA/TJ1KA/TJQK1", 180)]
+    [InlineData(ESymbolType.ST_HIGH_1, "1JQKA/1JQK1/TJQKA", 30)]
     [InlineData(ESymbolType.ST_ACE, "AJQK2/TJAK2/TJQK2", 0)]
     public void BonusIconExpandsAndPaysOnEveryLine(ESymbolType _Icon, string _Grid, int _Win)
     {
