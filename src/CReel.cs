@@ -48,11 +48,11 @@ public class CReel : MonoBehaviour
         return m_Symbols.Length;
     }
 
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         foreach(CSymbol Symbol in m_Symbols)
         {
-            Symbol.СontinueSpin(_ScrollTime, _ScrollSpeed);
+            Symbol.ContinueSpin(_ScrollTime, _ScrollSpeed);
         }
     }
 

@@ -497,7 +497,7 @@ public class CSlotMachine : MonoBehaviour
                 float DelayTime = ScatterSpinTime;
                 for (int i = _ReelIndex; i < ReelsCount - 1; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(DelayTime, ScatterSpinSpeed);
+                    m_Reels[i + 1].ContinueSpin(DelayTime, ScatterSpinSpeed);
                     DelayTime += ScatterSpinTime / 2.0f;
                 }
 

@@ -113,7 +113,7 @@ public class CSymbol : MonoBehaviour
         m_CanRandomize = true;
     }
 
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType != ScrollType.SCROLL_DOWN)
             return;
