@@ -414,7 +414,7 @@ public class CFreeCredits: MonoBehaviour
             }
             else
             {
-                m_FortuneWheelTime = (float)(Period - DeltaTime) / (float)MsecInSec;
+                m_FortuneWheelTime = (float)(Period - DeltaTime) / MsecInSec;
                 FortuneWheelButton.interactable = false;
             }
 
@@ -443,7 +443,7 @@ public class CFreeCredits: MonoBehaviour
             }
             else
             {
-                m_EveryHourTime = (float)(Period - DeltaTime) / (float)MsecInSec;
+                m_EveryHourTime = (float)(Period - DeltaTime) / MsecInSec;
                 EveryHourButton.interactable = false;
             }
 

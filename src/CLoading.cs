@@ -7,7 +7,6 @@ public class CLoading : MonoBehaviour
     private float m_StartTime = 0f;
 
     public float SplashTime = 2f;
-    private float MsecInSec = 1000f;
 
     void Awake()
     {
@@ -16,10 +15,10 @@ public class CLoading : MonoBehaviour
 
     IEnumerator Start()
     {
-        float SleepTime = (SplashTime - (Time.time - m_StartTime)) * MsecInSec;
+        float SleepTime = SplashTime - (Time.time - m_StartTime);
         if (SleepTime > 0)
         {
-            yield return new WaitForSeconds(SleepTime / MsecInSec);
+            yield return new WaitForSeconds(SleepTime);
         }
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;

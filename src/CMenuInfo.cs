@@ -44,7 +44,7 @@ public class CMenuInfo : MonoBehaviour
             return;
         }
 
-        m_Container.anchoredPosition = Vector2.Lerp(m_Container.anchoredPosition, m_ScrollTo, Mathf.Min(ScrollSpeed * Time.deltaTime, 1.0f)); ;
+        m_Container.anchoredPosition = Vector2.Lerp(m_Container.anchoredPosition, m_ScrollTo, Mathf.Min(ScrollSpeed * Time.deltaTime, 1.0f));
 
         if ((m_Container.anchoredPosition - m_ScrollTo).sqrMagnitude < m_MinScrollOffset)
         {

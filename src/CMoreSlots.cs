@@ -254,7 +254,6 @@ public class CMoreSlots : MonoBehaviour
 
     IEnumerator LoadOneImageFromGamepark(string SourceUrl, string DestFileName)
     {
-        string  storeFileName = DestFileName;
         Texture2D texture     = new Texture2D(2,2);
         WWW       tw          = new WWW(SourceUrl);
         yield return tw;
@@ -267,7 +266,7 @@ public class CMoreSlots : MonoBehaviour
         if (!hasError)
         {
             byte[] bytes = texture.EncodeToPNG();
-            File.WriteAllBytes(storeFileName, bytes);
+            File.WriteAllBytes(DestFileName, bytes);
             SelectedSlotRec.PicUrl = SourceUrl;
             this.SavStoreMoreSlotList();
         }

@@ -41,7 +41,7 @@ public class COutLine : MonoBehaviour
             Vector2 ToPosition   = new Vector2(SymbolSize.x / 2 * Directions[(i + 1) % DirCount].x + _Position.x, SymbolSize.y / 2 * Directions[(i + 1) % DirCount].y + _Position.y);
 
             {
-                GameObject Dot          = Instantiate(DotBase) as GameObject;
+                GameObject Dot          = Instantiate(DotBase);
                 float      DotSize      = CPayLine.BaseDotWidth * CPayLine.LineWidthFactor;
                 Dot.gameObject.GetComponent<SpriteRenderer>().color = _Color;
                 Dot.gameObject.transform.localScale     = new Vector3(DotSize, DotSize, 1);
@@ -52,7 +52,7 @@ public class COutLine : MonoBehaviour
             } // Dot
 
             {
-                GameObject Segment      = Instantiate(SegmentBase) as GameObject;
+                GameObject Segment      = Instantiate(SegmentBase);
                 LineRenderer Line       = Segment.gameObject.GetComponent<LineRenderer>();
                 float        LineWidth  = CPayLine.BaseSegmentWidth * CPayLine.LineWidthFactor;
                 Line.SetColors(_Color, _Color);

@@ -430,7 +430,7 @@ public class CSlotMachine : MonoBehaviour
 
         for (int i = 0; i < LinesCount; i++)
 		{
-			CPayLine NewPayLine = (CPayLine)Instantiate(PayLineBase);
+			CPayLine NewPayLine = Instantiate(PayLineBase);
 			NewPayLine.Init(this, i, LinesCount, PayLinesConfig.GetLineColor(i), PayLinesConfig.GetLineCells(i), false, PayLinesConfig.LeftLabelX, PayLinesConfig.RighLabelX);
 			NewPayLine.GetComponent<Transform>().SetParent(transform);
 			m_PayLines[i] = NewPayLine;
@@ -439,7 +439,7 @@ public class CSlotMachine : MonoBehaviour
 
     private CPayLine CreateScatterLine(List<Vector2> _Cells)
 	{
-        CPayLine NewScatterLine = (CPayLine)Instantiate(PayLineBase);
+        CPayLine NewScatterLine = Instantiate(PayLineBase);
 		NewScatterLine.Init(this, 0, 0, PayLinesConfig.GetScatterColor(), _Cells.ToArray(), true, PayLinesConfig.LeftLabelX, PayLinesConfig.RighLabelX);
 		NewScatterLine.GetComponent<Transform>().SetParent(transform);
         return NewScatterLine;
@@ -528,7 +528,6 @@ public class CSlotMachine : MonoBehaviour
 
     public void OnHidedBonusPanel(bool _IsBonusGameActive, bool _IsBonusGameFinished)
     {
-    	bool IsBonusGameStartedNow = _IsBonusGameActive;
     	m_IsBonusGameActive = _IsBonusGameFinished == false;
 		SavePlayerStates();
 		m_IsWonEffectEnabled = false;
@@ -544,7 +543,7 @@ public class CSlotMachine : MonoBehaviour
 			return;
 		}
 
-		if (IsBonusGameStartedNow)
+		if (_IsBonusGameActive)
         {
             float DelayTime = CheckBonusGameIcon();
             StartCoroutine(DelayAction(DelayTime,

@@ -241,8 +241,6 @@ public class CSymbol : MonoBehaviour
 
     public int GetCost(int _Count)
     {
-        int res = -1;
-
         foreach (var payment in PayData)
         {
             if (payment.Count == _Count)
@@ -251,7 +249,7 @@ public class CSymbol : MonoBehaviour
             }
         }
 
-        return res;
+        return -1;
     }
 
     public int GetMinSize()

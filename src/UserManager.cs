@@ -315,7 +315,7 @@ public class UserManager : MonoBehaviour
 			{
 				GSData CurMatchData = AllMatchesData [i];
 				long MatchStartTime = CurMatchData.GetLong("StartTime").Value;
-				bool IsMatchPrizeGot = ((CurMatchData.GetInt("IsPrizeGot").Value == 1) ? (true):(false));
+				bool IsMatchPrizeGot = (CurMatchData.GetInt("IsPrizeGot").Value == 1);
 				if (IsMatchPrizeGot == true)
 				{
 					continue;
