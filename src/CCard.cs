@@ -18,7 +18,7 @@ public class CCard : MonoBehaviour
     private SpriteRenderer m_Renderer;
     private float          m_OpeningTimeout;
     private float          m_OpeningTime;
-    private bool           m_NeedChangeSpite;
+    private bool           m_NeedChangeSprite;
     private bool           m_IsSelected;
     private CRiskGame      m_RiskGame;
     private AudioSource    m_Audio;
@@ -42,7 +42,7 @@ public class CCard : MonoBehaviour
     
     public void SetStartState()
     {
-        m_NeedChangeSpite = true;
+        m_NeedChangeSprite = true;
         transform.localScale = new Vector3(0, m_BaseScale.y, 1);
         m_OpeningTime = m_OpeningTimeout / 2;
     }
@@ -93,9 +93,9 @@ public class CCard : MonoBehaviour
         }
         m_OpeningTime += Time.deltaTime;
         
-        if (m_OpeningTime >= m_OpeningTimeout / 2 && m_NeedChangeSpite) {
+        if (m_OpeningTime >= m_OpeningTimeout / 2 && m_NeedChangeSprite) {
             m_Renderer.sprite = m_State == ECardState.CS_OPENING ? m_CardSprite : m_BackSprite;
-            m_NeedChangeSpite = false;
+            m_NeedChangeSprite = false;
         }
 
         if (m_OpeningTime < m_OpeningTimeout) {
@@ -104,7 +104,7 @@ public class CCard : MonoBehaviour
         } else {
             transform.localScale = m_BaseScale;
             m_OpeningTime = 0.0f;
-            m_NeedChangeSpite = true;
+            m_NeedChangeSprite = true;
             if (m_State == ECardState.CS_OPENING)
             {
                 OnCardOpened();

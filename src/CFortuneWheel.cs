@@ -105,8 +105,8 @@ public class CFortuneWheel: MonoBehaviour
 		m_Index = UnityEngine.Random.Range(0, RewardsCount);
 		m_SectorAngle = FullAngle / RewardsCount;
 
-		var index = UnityEngine.Random.Range(-m_SectorAngle / 3, m_SectorAngle / 3);
-		m_Angle = m_Index * m_SectorAngle + m_SectorAngle / 2 + index;
+		var angleOffset = UnityEngine.Random.Range(-m_SectorAngle / 3, m_SectorAngle / 3);
+		m_Angle = m_Index * m_SectorAngle + m_SectorAngle / 2 + angleOffset;
 
 		RotateWheel(m_Angle);
 	}
@@ -187,8 +187,8 @@ public class CFortuneWheel: MonoBehaviour
 			break;
 		}
 
-		var index      = UnityEngine.Random.Range(-m_SectorAngle / 3, m_SectorAngle / 3);
-        m_AngleTarget  = m_TargetIndex * m_SectorAngle + TurnsCount * FullAngle + m_SectorAngle / 2 + index;
+		var angleOffset = UnityEngine.Random.Range(-m_SectorAngle / 3, m_SectorAngle / 3);
+        m_AngleTarget  = m_TargetIndex * m_SectorAngle + TurnsCount * FullAngle + m_SectorAngle / 2 + angleOffset;
 
         m_State        = EWheelState.STATE_Acceleration;
 
@@ -209,13 +209,13 @@ public class CFortuneWheel: MonoBehaviour
 	public void OnStopButtonClick()
 	{
         m_State        = EWheelState.STATE_Deceleration;
-        float index    = m_AngleTarget - m_Angle;
-        while (index  > FullAngle * 1.5f)
+        float distance = m_AngleTarget - m_Angle;
+        while (distance > FullAngle * 1.5f)
         {
-            index     -= FullAngle;
+            distance -= FullAngle;
         }
 
-		m_AngleTarget  = index + m_Angle;
+		m_AngleTarget  = distance + m_Angle;
 		
 		m_Acceleration = CalculateAcceleration(m_Speed, m_AngleTarget - m_Angle);
 

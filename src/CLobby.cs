@@ -203,7 +203,7 @@ public class CLobby : MonoBehaviour
         UserManager.Instance.SetLoggedIn(_IsInternetAvaible);
         if (_IsInternetAvaible)
         {
-            CAdsSystemProperties.Instance.SetServerProperties((IsFBLoggedIn) =>
+            CAdsSystemProperties.Instance.SetServerProperties((IsLoaded) =>
             {
                 UpdateNotification();
                 HideWaitingPanel();

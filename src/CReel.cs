@@ -22,15 +22,15 @@ public class CReel : MonoBehaviour
         int ReelsCount = m_SlotMachine.GetReelsCount();
         transform.position = new Vector3((_ReelIndex - ReelsCount / 2) * CellSize.x, transform.position.y, transform.position.z);
 
-        int ReelsSymDef = BaseSymbols.GetLength(0);
-        int ReelSymbolCount = -ReelsSymDef / 2;
-        m_Symbols = new CSymbol[ReelsSymDef];
+        int ReelSymbolsCount = BaseSymbols.GetLength(0);
+        int FirstSymbolIndex = -ReelSymbolsCount / 2;
+        m_Symbols = new CSymbol[ReelSymbolsCount];
         
-        for(int i = 0; i < ReelsSymDef; i++)
+        for(int i = 0; i < ReelSymbolsCount; i++)
         {          
             CSymbol NewSymbol = Instantiate(BaseSymbols[i]);
-            NewSymbol.Init(m_SlotMachine, _ReelIndex, CellSize.y * (ReelsSymDef + ReelSymbolCount), CellSize.y * ReelSymbolCount);
-            NewSymbol.SetPosition(new Vector2(transform.position.x, (i + ReelSymbolCount) * CellSize.y));
+            NewSymbol.Init(m_SlotMachine, _ReelIndex, CellSize.y * (ReelSymbolsCount + FirstSymbolIndex), CellSize.y * FirstSymbolIndex);
+            NewSymbol.SetPosition(new Vector2(transform.position.x, (i + FirstSymbolIndex) * CellSize.y));
             
             NewSymbol.GetComponent<Transform>().SetParent(transform);
 

@@ -802,7 +802,7 @@ public class CSlotMachine : MonoBehaviour
             return true;
         }
 
-        bool IsGameOver = false;
+        bool CanPlay = false;
         int CreditsSum = m_Credits + m_WinSum;
 
         for(int BetLineIndex = m_BetLineIndex; BetLineIndex >= 0; BetLineIndex--)
@@ -819,14 +819,14 @@ public class CSlotMachine : MonoBehaviour
             if (GetBet() * LinesIndex <= CreditsSum)
             {
                 m_ActivePayLinesCount = LinesIndex;
-                IsGameOver = true;
+                CanPlay = true;
                 break;
             }
         }
 
         UpdateBetLineControls();
 
-        if (IsGameOver == false)
+        if (CanPlay == false)
         {
             GameOver();
             return false;
@@ -1138,7 +1138,7 @@ public class CSlotMachine : MonoBehaviour
         }
 
         List<Vector2> WildPositions = new List<Vector2>();
-        List<int> WildIndices2 = new List<int>();
+        List<int> WildSymbolIndices = new List<int>();
         List<CSymbol> WildSymbols = new List<CSymbol>();
         int Index = 0;
 
@@ -1155,7 +1155,7 @@ public class CSlotMachine : MonoBehaviour
 
                 WildPositions.Add(new Vector2(ReelIndex, SymbolIndex));
                 WildSymbols.Add(WinScatter);
-                WildIndices2.Add(Index++);
+                WildSymbolIndices.Add(Index++);
             }
         }
 
@@ -1165,7 +1165,7 @@ public class CSlotMachine : MonoBehaviour
 
             CPayLine ScatterLine = CreateScatterLine(WildPositions);
             int ScatterSum = WildSymbols[0].GetCost(Index) * GetBet() * m_ActivePayLinesCount;
-            m_WonLines.Add(new CWonLine(ScatterSum, ScatterLine, WildIndices2, WildSymbols, ScatterEffectTime, EWonType.WT_SCATTER, m_Audio, IconsWonScatter));
+            m_WonLines.Add(new CWonLine(ScatterSum, ScatterLine, WildSymbolIndices, WildSymbols, ScatterEffectTime, EWonType.WT_SCATTER, m_Audio, IconsWonScatter));
             m_WinSum += ScatterSum;
             TakeButton.interactable = false;
             RiskButton.interactable = false;

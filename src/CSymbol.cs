@@ -311,8 +311,8 @@ public class CSymbol : MonoBehaviour
 
                 if (m_ScrollTime < m_MaxScrollTime)
                 {
-                    float deltaTime = Mathf.Sin(m_ScrollTime / m_MaxScrollTime * Mathf.PI) * m_ScrollSpeed * Time.deltaTime * m_ScrollFrameRate;
-                    transform.position += Vector3.down * deltaTime;
+                    float scrollStep = Mathf.Sin(m_ScrollTime / m_MaxScrollTime * Mathf.PI) * m_ScrollSpeed * Time.deltaTime * m_ScrollFrameRate;
+                    transform.position += Vector3.down * scrollStep;
 
                     float offset = transform.position.y - m_FinishPositionY;
                     if (offset < 0f)
@@ -320,7 +320,7 @@ public class CSymbol : MonoBehaviour
                         transform.position = new Vector3(transform.position.x, m_StartPositionY + offset, transform.position.z);
                     }
 
-                    m_ShiftedDistance += deltaTime;
+                    m_ShiftedDistance += scrollStep;
                     if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
                     {
                         MoveOn(m_RandomIndex);

@@ -169,9 +169,9 @@ public class CTournamentHistory : MonoBehaviour
                 List<GSData> Matches = scriptData.GetGSDataList("Matches");
                 m_NoTreatedMatchesRequestCount = Matches.Count;
 
-                for (int MatchID = 0; MatchID < Matches.Count; ++MatchID)
+                for (int MatchIndex = 0; MatchIndex < Matches.Count; ++MatchIndex)
                 {
-                    GSData CurrentMatch = Matches[MatchID];
+                    GSData CurrentMatch = Matches[MatchIndex];
 
                     string ID = CurrentMatch.GetString("ID");
                     string Type = CurrentMatch.GetString("Type");

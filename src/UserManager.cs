@@ -297,9 +297,9 @@ public class UserManager : MonoBehaviour
 				return;
 			}
 
-			GSData transactionData = response.ScriptData;
-			if (  (transactionData.ContainsKey("Matches") == false) ||
-				  (transactionData.ContainsKey("SrvTime") == false))
+			GSData scriptData = response.ScriptData;
+			if (  (scriptData.ContainsKey("Matches") == false) ||
+				  (scriptData.ContainsKey("SrvTime") == false))
 			{
 				_Callback(0);
 				return;
@@ -308,9 +308,9 @@ public class UserManager : MonoBehaviour
 			int NotificationsCount = 0;
 			int CurTournamentTime = UserManager.Instance.GetTournamentTime() * MsecInSec;
 			int CurTournamentConnectTime = UserManager.Instance.GetTournamentConnectTime() * MsecInSec;
-			long SrvTime = transactionData.GetLong("SrvTime").Value;
+			long SrvTime = scriptData.GetLong("SrvTime").Value;
 
-			List<GSData> AllMatchesData = transactionData.GetGSDataList("Matches");
+			List<GSData> AllMatchesData = scriptData.GetGSDataList("Matches");
 			for (int i = 0; i < AllMatchesData.Count; i++)
 			{
 				GSData CurMatchData = AllMatchesData [i];
@@ -354,10 +354,10 @@ public class UserManager : MonoBehaviour
 				return;
 			}
 
-			GSData transactionData = response.ScriptData;
-			long FortuneDayDeltaTime = transactionData.GetLong("FortuneSpinPeriod").Value;
-			long UserFortuneDayTime = transactionData.GetLong("FortuneSpinDeltaTime").Value;
-			if (UserFortuneDayTime > FortuneDayDeltaTime)
+			GSData scriptData = response.ScriptData;
+			long FortuneSpinPeriod = scriptData.GetLong("FortuneSpinPeriod").Value;
+			long FortuneSpinDeltaTime = scriptData.GetLong("FortuneSpinDeltaTime").Value;
+			if (FortuneSpinDeltaTime > FortuneSpinPeriod)
 			{
 				NotificationsCount++;
 			}
@@ -371,10 +371,10 @@ public class UserManager : MonoBehaviour
 				}
 
 				GSData EveryHourData = EveryHourResponse.ScriptData;
-				long DeltaEveryHourTime = EveryHourData.GetLong("EveryHourPeriod").Value;
+				long EveryHourPeriod = EveryHourData.GetLong("EveryHourPeriod").Value;
 
-				long RealEveryHourTime = EveryHourData.GetLong("EveryHourDeltaTime").Value;
-				if (RealEveryHourTime > DeltaEveryHourTime)
+				long EveryHourDeltaTime = EveryHourData.GetLong("EveryHourDeltaTime").Value;
+				if (EveryHourDeltaTime > EveryHourPeriod)
 				{
 					NotificationsCount++;
 				}
