@@ -50,7 +50,7 @@ public class CPayLine : MonoBehaviour
 
     private float DotOrder = 11f;
     private float SegmentOrder = 10f;
-    private float LineOfsetFactor = 0.5f;
+    private float LineOffsetFactor = 0.5f;
 
     #endregion
 
@@ -100,14 +100,14 @@ public class CPayLine : MonoBehaviour
             m_Dots = new GameObject[DotsCount];
             m_Segments = new GameObject[SegmentsCount];
 
-            float LeftLabelYOffsel = _SlotMachine.GetLeftLabelPositionYOffset(Mathf.CeilToInt(_Cells[0].y));
+            float LeftLabelYOffset = _SlotMachine.GetLeftLabelPositionYOffset(Mathf.CeilToInt(_Cells[0].y));
 
-            Vector2 FirstLabePos = new Vector2(LeftLabelX, CSlotMachine.CoordToPos(_Cells[0]).y + LeftLabelYOffsel);
-            float FirstCellOffset = LeftLabelYOffsel * LineOfsetFactor;
+            Vector2 FirstLabelPos = new Vector2(LeftLabelX, CSlotMachine.CoordToPos(_Cells[0]).y + LeftLabelYOffset);
+            float FirstCellOffset = LeftLabelYOffset * LineOffsetFactor;
 
-            m_BasePositions[0] = FirstLabePos;
-            m_Dots[0] = CreateDot(FirstLabePos, 0, _Color);
-            m_Segments[0] = CreateSegment(FirstLabePos.x, FirstLabePos.y, CSlotMachine.CoordToPos(_Cells[0]).x, CSlotMachine.CoordToPos(_Cells[0]).y + FirstCellOffset, _Color);
+            m_BasePositions[0] = FirstLabelPos;
+            m_Dots[0] = CreateDot(FirstLabelPos, 0, _Color);
+            m_Segments[0] = CreateSegment(FirstLabelPos.x, FirstLabelPos.y, CSlotMachine.CoordToPos(_Cells[0]).x, CSlotMachine.CoordToPos(_Cells[0]).y + FirstCellOffset, _Color);
 
             for(int i = 0; i < _Cells.Length; i++)
             {
@@ -129,8 +129,8 @@ public class CPayLine : MonoBehaviour
                 }
             }
 
-            float RightLabelYOffsel = _SlotMachine.GetRightLabelPositionYOffset(Mathf.CeilToInt(_Cells[CellsCount - 1].y));
-            Vector2 LastLabelPos = new Vector2(RighLabelX, CSlotMachine.CoordToPos(_Cells[CellsCount - 1]).y + RightLabelYOffsel);
+            float RightLabelYOffset = _SlotMachine.GetRightLabelPositionYOffset(Mathf.CeilToInt(_Cells[CellsCount - 1].y));
+            Vector2 LastLabelPos = new Vector2(RighLabelX, CSlotMachine.CoordToPos(_Cells[CellsCount - 1]).y + RightLabelYOffset);
 
             m_BasePositions[DotsCount - 1] = LastLabelPos;
             m_Dots[DotsCount - 1] = CreateDot(LastLabelPos, 0, _Color);
@@ -139,11 +139,11 @@ public class CPayLine : MonoBehaviour
             Canvas CurrentCanvas = GameObject.Find("Canvas").GetComponent<Canvas>();
 
             m_LabelImages = new Image[AdditionalParametrCount];
-            m_LabelImages[0] = CreateImage(CurrentCanvas, FirstLabePos, _Color, LabelImageBase);
+            m_LabelImages[0] = CreateImage(CurrentCanvas, FirstLabelPos, _Color, LabelImageBase);
             m_LabelImages[1] = CreateImage(CurrentCanvas, LastLabelPos, _Color, LabelImageBase);
 
             m_LabelTexts = new Text[AdditionalParametrCount];
-            m_LabelTexts[0] = CreateText(CurrentCanvas, FirstLabePos, _Color, LabelTextBase, (m_Index + 1).ToString());
+            m_LabelTexts[0] = CreateText(CurrentCanvas, FirstLabelPos, _Color, LabelTextBase, (m_Index + 1).ToString());
             m_LabelTexts[1] = CreateText(CurrentCanvas, LastLabelPos, _Color, LabelTextBase, (m_Index + 1).ToString());
 
             HideOutLines();
@@ -275,21 +275,21 @@ public class CPayLine : MonoBehaviour
         }
     }
 
-    private GameObject CreateDot(Vector2 _Positon, float _OffsetY, Color _Color)
+    private GameObject CreateDot(Vector2 _Position, float _OffsetY, Color _Color)
     {
         GameObject Dot = Instantiate(DotBase);
 
         float DotWidth = BaseDotWidth * LineWidthFactor;
         Dot.gameObject.GetComponent<SpriteRenderer>().color = _Color;
         Dot.gameObject.transform.localScale = new Vector3(DotWidth, DotWidth, 1);
-        Dot.gameObject.transform.position = new Vector3(_Positon.x, _Positon.y + _OffsetY, m_DotOrder);
+        Dot.gameObject.transform.position = new Vector3(_Position.x, _Position.y + _OffsetY, m_DotOrder);
 
         Dot.GetComponent<Transform>().SetParent(transform);
 
         return Dot;
     }
 
-    private GameObject CreateSegment(float _FirstPositonX, float _FirstPositonY, float _SecondPositonX, float _SecondPositonY, Color _Color)
+    private GameObject CreateSegment(float _FirstPositionX, float _FirstPositionY, float _SecondPositionX, float _SecondPositionY, Color _Color)
     {
         GameObject Segment = Instantiate(SegmentBase);
         LineRenderer Line = Segment.GetComponent<LineRenderer>();
@@ -297,8 +297,8 @@ public class CPayLine : MonoBehaviour
         float SegmentWidth = BaseSegmentWidth * LineWidthFactor;
         Line.SetColors(_Color, _Color);
         Line.SetWidth(SegmentWidth, SegmentWidth);
-        Line.SetPosition(0, new Vector3(_FirstPositonX, _FirstPositonY, m_SegmentOrder));
-        Line.SetPosition(1, new Vector3(_SecondPositonX, _SecondPositonY, m_SegmentOrder));
+        Line.SetPosition(0, new Vector3(_FirstPositionX, _FirstPositionY, m_SegmentOrder));
+        Line.SetPosition(1, new Vector3(_SecondPositionX, _SecondPositionY, m_SegmentOrder));
 
         Segment.GetComponent<Transform>().SetParent(transform);
 

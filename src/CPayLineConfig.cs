@@ -27,7 +27,7 @@ public class CPayLineConfig : MonoBehaviour
 
         for(int i = 0; i < CSlotMachine.ReelsCount; i++)
         {
-            int CellsPositon = 0;
+            int CellsPosition = 0;
 
             for(int j = 0; j < CSlotMachine.SymbolsCount; j++)
             {
@@ -35,12 +35,12 @@ public class CPayLineConfig : MonoBehaviour
 
                 if(m_Cells[CurrentCell])
                 {
-                    CellsPositon = CSlotMachine.SymbolsCount - 1 - j;
+                    CellsPosition = CSlotMachine.SymbolsCount - 1 - j;
                     break;
                 }
             }
 
-            Cells[i] = new Vector2(i, CellsPositon);
+            Cells[i] = new Vector2(i, CellsPosition);
         }
 
         return Cells;

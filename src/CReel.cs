@@ -101,17 +101,17 @@ public class CReel : MonoBehaviour
     #region Editor methods
     public void FillDatainReel()
     {
-        var AllSymbls=gameObject.transform.parent.GetComponentsInChildren<CSymbol>();
+        var AllSymbols=gameObject.transform.parent.GetComponentsInChildren<CSymbol>();
 
         for (int i = 0; i < PrefixSymbols.Length; i++)
         {
             CSymbol NewSym = null;
 
-            for (int j = 0; j < AllSymbls.Length; j++)
+            for (int j = 0; j < AllSymbols.Length; j++)
             {
-                if (AllSymbls[j].Prefix == PrefixSymbols[i])
+                if (AllSymbols[j].Prefix == PrefixSymbols[i])
                 {
-                    NewSym = AllSymbls[j];
+                    NewSym = AllSymbols[j];
                     break;
                 }
             }

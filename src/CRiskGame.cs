@@ -233,7 +233,7 @@ public class CRiskGame : MonoBehaviour
         m_SlotMachine.OnRiskGameCardSelected();
     }
 
-    public void OnCardOpened(ECardType _SeceldetCardType)
+    public void OnCardOpened(ECardType _SelectedCardType)
     {
         float DeltaTime = 0;
 
@@ -251,11 +251,11 @@ public class CRiskGame : MonoBehaviour
 
         ERiskResult Result = ERiskResult.RR_DeadHeat;
 
-        if (DealerCard.GetCardType() < _SeceldetCardType)
+        if (DealerCard.GetCardType() < _SelectedCardType)
         {
             Result = ERiskResult.RR_Won;
         }
-        else if (DealerCard.GetCardType() > _SeceldetCardType)
+        else if (DealerCard.GetCardType() > _SelectedCardType)
         {
             Result = ERiskResult.RR_Lost;
         }

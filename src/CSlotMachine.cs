@@ -114,7 +114,7 @@ public class CSlotMachine : MonoBehaviour
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredBool m_IsBonusGameActive          = false;
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredInt m_BonusIconType               = -1;
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredInt m_BonusSpinCount              = 0;
-	private bool m_WasBonusGamePlaing       = false;
+	private bool m_WasBonusGamePlaying       = false;
 	private bool m_IsRiskGameActive         = false;
     private int m_ScatterCount              = 0;
     private bool m_CanContinueSpin          = false;
@@ -292,7 +292,7 @@ public class CSlotMachine : MonoBehaviour
         {
         	m_Credits -= GetBet() * m_ActivePayLinesCount;
         	CreditsText.text = m_Credits.ToString();
-        	m_WasBonusGamePlaing = false;
+        	m_WasBonusGamePlaying = false;
         }
 
 		SpinButton.interactable = false;
@@ -537,7 +537,7 @@ public class CSlotMachine : MonoBehaviour
 
 		if (_IsBonusGameFinished)
 		{
-            m_WasBonusGamePlaing = true;
+            m_WasBonusGamePlaying = true;
 			SetBonusIconType(ESymbolType.ST_INVALID);
     		PlayWaitingTakeWon();
 			return;
@@ -742,7 +742,7 @@ public class CSlotMachine : MonoBehaviour
 			OnCloseRiskButtonClick();
 		}
 
-		StopWaitingEfect();
+		StopWaitingEffect();
 		TakeButton.gameObject.SetActive(false);
 		RiskButton.gameObject.SetActive(false);
 		TakeWin();
@@ -752,7 +752,7 @@ public class CSlotMachine : MonoBehaviour
 	public void OnRiskButtonClick()
 	{
 		m_IsRiskGameActive = true;
-		StopWaitingEfect();
+		StopWaitingEffect();
 		m_IsWonEffectEnabled = false;
         m_WonLinesIndex = 0;
         HideAllWonEffects();
@@ -1640,7 +1640,7 @@ public class CSlotMachine : MonoBehaviour
         StartCoroutine(DelayAction(PlayWaitingEffectTime, PlayWaitingEffect));
     }
 
-    private void StopWaitingEfect()
+    private void StopWaitingEffect()
     {
         SetTakeRiskButtonSprite(true, true);
         m_IsWaitingEnabled = false;
@@ -1708,7 +1708,7 @@ public class CSlotMachine : MonoBehaviour
         }
     }
 
-    public void OnTournamentTimeFinushed()
+    public void OnTournamentTimeFinished()
     {
         if(m_WonLinesIndex < m_WonLines.Count || m_SpinedSymbolsCount > 0 || m_IsBonusGameActive)
         {
@@ -1720,12 +1720,12 @@ public class CSlotMachine : MonoBehaviour
 
     private void TryShowVideoAds()
     {
-        if(!m_WasBonusGamePlaing)
+        if(!m_WasBonusGamePlaying)
         {
             return;
         }
 
-        m_WasBonusGamePlaing = false;
+        m_WasBonusGamePlaying = false;
         m_AdsSystem.ShowVideo();
     }
 

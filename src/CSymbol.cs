@@ -76,9 +76,9 @@ public class CSymbol : MonoBehaviour
     private bool m_IsVisible;
 
     private float BaseOrder = 1000f;
-    private float m_ReversScrollSpeed = 2.5f;
+    private float m_ReverseScrollSpeed = 2.5f;
     private float m_ScrollFrameRate = 40f; // m_ScrollSpeed is the step of one frame at the slot's frame rate
-    private int m_ShiftedCellsToRamdomized = 20;
+    private int m_ShiftedCellsToRandomize = 20;
     private string m_StateName = "Base";
 
     public void Init(CSlotMachine _SlotMachine, int _ReelIndex, float _StartPositionY, float _FinishPositionY)
@@ -321,7 +321,7 @@ public class CSymbol : MonoBehaviour
                     }
 
                     m_ShiftedDistance += scrollStep;
-                    if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                    if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRandomize)
                     {
                         MoveOn(m_RandomIndex);
                     }
@@ -340,7 +340,7 @@ public class CSymbol : MonoBehaviour
             case ScrollType.SCROLL_UP:
                 if (transform.position.y < m_TargetCellPosY)
                 {
-                    transform.position += Vector3.up * m_ReversScrollSpeed * Time.deltaTime;
+                    transform.position += Vector3.up * m_ReverseScrollSpeed * Time.deltaTime;
                 }
                 else
                 {

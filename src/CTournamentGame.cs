@@ -211,7 +211,7 @@ public class CTournamentGame : MonoBehaviour {
             SetTimeText(m_TimeLeft);
 
         if (m_TimeLeft <= 0f)
-            m_SlotMachine.OnTournamentTimeFinushed();
+            m_SlotMachine.OnTournamentTimeFinished();
 
         m_UpdateDataTime += Time.deltaTime;
         if (m_UpdateDataTime >= UpdateMatchTime)
