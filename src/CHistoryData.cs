@@ -26,7 +26,7 @@ public class CHistoryData
     public int m_EntryCost;
     public int m_Place;
     public int m_Prize;
-    public bool m_IsConmlete;
+    public bool m_IsComplete;
     public bool m_IsPrizeGot;
     public int m_PendingTime;
     public bool m_ShowTakeButton;

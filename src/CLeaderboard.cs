@@ -118,11 +118,11 @@ public class CLeaderboard : MonoBehaviour
                 return;
             }
 
-            foreach (Transform ChildnTransform in LeaderboardPages[_Index].content)
+            foreach (Transform ChildTransform in LeaderboardPages[_Index].content)
             {
-                if (ChildnTransform != null)
+                if (ChildTransform != null)
                 {
-                    Destroy(ChildnTransform.gameObject);
+                    Destroy(ChildTransform.gameObject);
                 }
             }
 

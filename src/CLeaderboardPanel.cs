@@ -12,13 +12,13 @@ public class CLeaderboardPanel: MonoBehaviour
     public Text NameText;
     public Text ScoreText;
 
-    public void Init(int _Place, string _Name, int _Score, int _PositnionOffsetY, RectTransform _ParentPage)
+    public void Init(int _Place, string _Name, int _Score, int _PositionOffsetY, RectTransform _ParentPage)
     {
         PlaceText.text = _Place.ToString();
         NameText.text = _Name;
         ScoreText.text = _Score.ToString();
         gameObject.GetComponent<Transform>().SetParent(_ParentPage);
         transform.localScale = new Vector3(1f, 1f, 1f);
-        transform.localPosition = new Vector3(0f, -_PositnionOffsetY, 0f);
+        transform.localPosition = new Vector3(0f, -_PositionOffsetY, 0f);
     }
 }

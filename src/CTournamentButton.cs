@@ -35,7 +35,7 @@ public class CTournamentButton : MonoBehaviour
 
     public void Init(string _ID, string _Type, int _Bet, bool _IsActive, int _SpinCount, float _TimeLeft
         , int _Score, int _WinSum, bool _IsBonusGameActive, int _BonusIconType, int _BonusSpinCount
-        , int _EntryCost, int _Credits, string _Name, int _PrizePool, int _PositnionOffsetY, RectTransform _ParentPage)
+        , int _EntryCost, int _Credits, string _Name, int _PrizePool, int _PositionOffsetY, RectTransform _ParentPage)
     {
         m_ID = _ID;
         m_Type = _Type;
@@ -57,7 +57,7 @@ public class CTournamentButton : MonoBehaviour
 
         gameObject.GetComponent<Transform>().SetParent(_ParentPage);
         transform.localScale = new Vector3(1f, 1f, 1f);
-        transform.localPosition = new Vector3(0f, -_PositnionOffsetY, 0f);
+        transform.localPosition = new Vector3(0f, -_PositionOffsetY, 0f);
 
         m_Audio = GetComponent<AudioSource>();
         UpdateButtonState();

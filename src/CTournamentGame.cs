@@ -102,13 +102,13 @@ public class CTournamentGame : MonoBehaviour {
 
         m_MatchID = SingleMatchKey + Time.time.ToString();
 
-        SendAddMatchReguest(m_MatchID);
+        SendAddMatchRequest(m_MatchID);
 
         MatchFoundMessage.Listener = ((message) =>
         {
-            SendDeleteMatchReguest(m_MatchID);
+            SendDeleteMatchRequest(m_MatchID);
             m_MatchID = message.MatchId;
-            SendAddMatchReguest(m_MatchID);
+            SendAddMatchRequest(m_MatchID);
         });
         CreateMatch();
     }
@@ -323,7 +323,7 @@ public class CTournamentGame : MonoBehaviour {
     }
    
 
-    private void SendAddMatchReguest( string _MatchID )
+    private void SendAddMatchRequest( string _MatchID )
     {
         if( _MatchID == null ) return;
 
@@ -338,7 +338,7 @@ public class CTournamentGame : MonoBehaviour {
             });
     }
 
-    private void SendDeleteMatchReguest( string _MatchID)
+    private void SendDeleteMatchRequest( string _MatchID)
     {
         if( _MatchID == null ) return;
 

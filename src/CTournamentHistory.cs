@@ -27,7 +27,7 @@ public class CTournamentHistoryPanel: MonoBehaviour
 
     float m_PendingTime;
 
-    public void Init(string _Nme, int _PendingTime, string _Date, int _Place, int _Prize, int _PositnionOffsetY, bool _ShowTakeButton, string _ID, RectTransform _ParentPage, CTournamentHistory _ParentMenu)
+    public void Init(string _Name, int _PendingTime, string _Date, int _Place, int _Prize, int _PositionOffsetY, bool _ShowTakeButton, string _ID, RectTransform _ParentPage, CTournamentHistory _ParentMenu)
     {
         m_ParentMenu = _ParentMenu;
 
@@ -37,14 +37,14 @@ public class CTournamentHistoryPanel: MonoBehaviour
         m_Prize = _Prize;
         m_Place = _Place;
 
-        NmeText.text = _Nme;
+        NmeText.text = _Name;
         DateText.text = _Date;
         PlaceText.text = (_Place != -1) ? _Place.ToString() : "Pending";
         PrizeText.text = (_Prize != -1) ? _Prize.ToString() : GetTimeText(_PendingTime);
 
         gameObject.GetComponent<Transform>().SetParent(_ParentPage);
         transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-        transform.localPosition = new Vector3(0.0f, -_PositnionOffsetY, 0.0f);
+        transform.localPosition = new Vector3(0.0f, -_PositionOffsetY, 0.0f);
 
         TakeButton.gameObject.SetActive(_ShowTakeButton);
         PrizeText.gameObject.SetActive(!_ShowTakeButton);
@@ -338,17 +338,17 @@ public class CTournamentHistory : MonoBehaviour
         HistoryPage.content.sizeDelta = new Vector2(HistoryPage.content.sizeDelta.x, m_MatchesData.Count * HistoryPanelOffsetY);
         for (var i = 0; i < m_MatchesData.Count; ++i)
         {
-            CHistoryData CurrentHystory = m_MatchesData[i];
+            CHistoryData CurrentHistory = m_MatchesData[i];
 
             var HistoryPanel = Instantiate(HistoryPanelBase);
-            HistoryPanel.Init(UserManager.Instance.GetTournamentData(CurrentHystory.m_Type).m_Name, 
-                CurrentHystory.m_PendingTime,
-                CurrentHystory.m_Date,
-                CurrentHystory.m_Place,
-                CurrentHystory.m_Prize,
+            HistoryPanel.Init(UserManager.Instance.GetTournamentData(CurrentHistory.m_Type).m_Name, 
+                CurrentHistory.m_PendingTime,
+                CurrentHistory.m_Date,
+                CurrentHistory.m_Place,
+                CurrentHistory.m_Prize,
                 i * HistoryPanelOffsetY,
-                CurrentHystory.m_ShowTakeButton,
-                CurrentHystory.m_ID,
+                CurrentHistory.m_ShowTakeButton,
+                CurrentHistory.m_ID,
                 HistoryPage.content,
                 this);
         }
