@@ -283,12 +283,12 @@ public class CFreeCredits: MonoBehaviour
 
         StartCoroutine(DelayAction(ExitTimeout, () =>
         {
-            string PreviorsScene = UserManager.Instance.GetPreviorsScene();
-            if (PreviorsScene == "Slot1")
+            string PreviousScene = UserManager.Instance.GetPreviousScene();
+            if (PreviousScene == "Slot1")
             {
                 if (m_Credits <= 0)
                 {
-                    PreviorsScene = null;
+                    PreviousScene = null;
 				}
 				else
 				{
@@ -296,7 +296,7 @@ public class CFreeCredits: MonoBehaviour
 					ObscuredPrefs.Save ();
                 }
             }
-			SceneManager.LoadScene(PreviorsScene != null ? PreviorsScene : "Lobby");
+			SceneManager.LoadScene(PreviousScene != null ? PreviousScene : "Lobby");
         }));
     }
 

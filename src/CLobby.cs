@@ -149,7 +149,7 @@ public class CLobby : MonoBehaviour
     public void FreeCredits()
     {
         m_Audio.PlayOneShot(ButtonClick);
-        UserManager.Instance.SetPreviorsScene(null);
+        UserManager.Instance.SetPreviousScene(null);
         SceneManager.LoadScene("FreeCredits");
     }
 
@@ -198,10 +198,10 @@ public class CLobby : MonoBehaviour
         }
     }
 
-    void Init(bool _IsInternetAvaible)
+    void Init(bool _IsInternetAvailable)
     {
-        UserManager.Instance.SetLoggedIn(_IsInternetAvaible);
-        if (_IsInternetAvaible)
+        UserManager.Instance.SetLoggedIn(_IsInternetAvailable);
+        if (_IsInternetAvailable)
         {
             CAdsSystemProperties.Instance.SetServerProperties((IsLoaded) =>
             {
@@ -221,7 +221,7 @@ public class CLobby : MonoBehaviour
 
 
         m_CanShowStartAppAds = true;
-        SetStatusButtonByInternetAvaible(_IsInternetAvaible);
+        SetStatusButtonByInternetAvailable(_IsInternetAvailable);
     }
 
     void LoadStartApp()
@@ -240,11 +240,11 @@ public class CLobby : MonoBehaviour
         _Callback();
     }
 
-    void SetStatusButtonByInternetAvaible(bool _IsInternetAvaible)
+    void SetStatusButtonByInternetAvailable(bool _IsInternetAvailable)
     {
-        TournamentButton.interactable = _IsInternetAvaible;
-        LeaderboardButton.interactable = _IsInternetAvaible;
-        FreeCreditsButton.interactable = _IsInternetAvaible;
+        TournamentButton.interactable = _IsInternetAvailable;
+        LeaderboardButton.interactable = _IsInternetAvailable;
+        FreeCreditsButton.interactable = _IsInternetAvailable;
     }
 
     void ShowWaitingPanel()
@@ -298,7 +298,7 @@ public class CLobby : MonoBehaviour
 
     void UpdateNotification()
     {
-        UserManager.Instance.GetTornamentNotificationsCount((NotificationsCount) =>
+        UserManager.Instance.GetTournamentNotificationsCount((NotificationsCount) =>
         {
             if (NotificationsCount == 0)
                 return;

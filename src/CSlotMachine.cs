@@ -620,7 +620,7 @@ public class CSlotMachine : MonoBehaviour
         () =>
         {
             m_AdsSystem.Shutdown();
-            UserManager.Instance.SetPreviorsScene("Slot1");
+            UserManager.Instance.SetPreviousScene("Slot1");
             SceneManager.LoadScene("FreeCredits");
         }));
     }

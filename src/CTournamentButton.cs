@@ -100,7 +100,7 @@ public class CTournamentButton : MonoBehaviour
     public void OnGetCregitsButtonClick()
     {
         m_Audio.PlayOneShot(ButtonClick);
-        UserManager.Instance.SetPreviorsScene("TournamentsMenu");
+        UserManager.Instance.SetPreviousScene("TournamentsMenu");
         SceneManager.LoadScene("FreeCredits");
     }
 
@@ -149,7 +149,7 @@ public class CTournamentButton : MonoBehaviour
             haveTime ? m_ID : null,
             m_Type,
             m_Bet,
-            haveTime ? m_SpinCount : UserManager.Instance.GetTournamentSpunCount(),
+            haveTime ? m_SpinCount : UserManager.Instance.GetTournamentSpinCount(),
             haveTime ? Mathf.CeilToInt(m_TimeLeft) : UserManager.Instance.GetTournamentTime(),
             haveTime ? m_Score : 0,
             haveTime ? m_WinSum : 0,

@@ -8,7 +8,7 @@ public class CTournamentParticipantUI : MonoBehaviour
     public Text ScoreText;
     public Image AvatarImage;
 
-    static Dictionary<string, Sprite> CashFBAvatar;
+    static Dictionary<string, Sprite> CacheFBAvatar;
 
     string m_FBId;
 

@@ -89,7 +89,7 @@ public class CTournamentsMenu : MonoBehaviour
 
                 var data = PropertyResponse.Property;
 
-                UserManager.Instance.SetTournamentSpunCount((int)data.GetInt("TM_SpinCount"));
+                UserManager.Instance.SetTournamentSpinCount((int)data.GetInt("TM_SpinCount"));
                 UserManager.Instance.SetTournamentTime((int)data.GetInt("TM_Time"));
                 UserManager.Instance.SetTournamentConnectTime((int)data.GetInt("TM_ConnectTime"));
 
@@ -185,9 +185,9 @@ public class CTournamentsMenu : MonoBehaviour
                                         int EntryCost = (int)EntryCostData.GetInt("Cost");
                                         int Bet = (int)EntryCostData.GetInt("Bet");
                                         bool Active = EntryCostData.GetBoolean("Active").Value;
-                                        int RequestSpunCount = UserManager.Instance.GetTournamentSpunCount();
+                                        int RequestSpinCount = UserManager.Instance.GetTournamentSpinCount();
                                         float TimeLeft = 0.0f;
-                                        int SpunCount = 0;
+                                        int SpinCount = 0;
                                         int CurrentScore = 0;
                                         int CurrentWinSum = 0;
                                         bool IsBonusGame = false;
@@ -199,7 +199,7 @@ public class CTournamentsMenu : MonoBehaviour
                                             if (((int)MatchData.GetInt("EntryCost")) == EntryCost)
                                             {
                                                 ID = MatchData.GetString("ID");
-                                                RequestSpunCount = (int)MatchData.GetInt("SpinCount");
+                                                RequestSpinCount = (int)MatchData.GetInt("SpinCount");
 
                                                 TimeLeft = (int)MatchData.GetInt("TimeLeft");
 
@@ -215,7 +215,7 @@ public class CTournamentsMenu : MonoBehaviour
                                         }
 
                                         var TournamentPlank = Instantiate(TournamentPlayPlankBase);
-                                        TournamentPlank.Init(ID, Type, Bet, Active, RequestSpunCount, TimeLeft, CurrentScore, CurrentWinSum, IsBonusGame, BonusType, BonusSpinCount, EntryCost, m_Credits, Name, EntryCost * PlayersCount, i * TournamentButtonOffsetY, TournamentPages[_Index]);
+                                        TournamentPlank.Init(ID, Type, Bet, Active, RequestSpinCount, TimeLeft, CurrentScore, CurrentWinSum, IsBonusGame, BonusType, BonusSpinCount, EntryCost, m_Credits, Name, EntryCost * PlayersCount, i * TournamentButtonOffsetY, TournamentPages[_Index]);
                                     }
     
                                     TournamentDescriptionText.text = Description;

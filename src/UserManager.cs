@@ -67,7 +67,7 @@ public class UserManager : MonoBehaviour
 	private string m_UserID;
 	private string m_UserName = null;
 	private string m_UserFBId = null;
-	private Dictionary<string, Sprite> m_CasheAvatars = new Dictionary<string, Sprite> ();
+	private Dictionary<string, Sprite> m_CacheAvatars = new Dictionary<string, Sprite> ();
 
 	public int SlotSpinRandMin = 5;
 	public int SlotSpinRandMax = 15;
@@ -85,7 +85,7 @@ public class UserManager : MonoBehaviour
 	private int m_LinesCount = 15;
 	private int m_BetIndex = 0;
 	private int m_WinSum = 0;
-	private string m_PreviorsScene;
+	private string m_PreviousScene;
 	private int m_TournamentGroupID;
 	public int m_BannerIndex;
 	public int m_VideoIndex;
@@ -253,7 +253,7 @@ public class UserManager : MonoBehaviour
 		                    return;
 		                }
 		                GSData TournamentsProperties = TournamentsPropertyResponse.Property;
-				        SetTournamentSpunCount(TournamentsProperties.GetInt("TM_SpinCount").Value);
+				        SetTournamentSpinCount(TournamentsProperties.GetInt("TM_SpinCount").Value);
     					SetTournamentTime(TournamentsProperties.GetInt("TM_Time").Value);
 						SetTournamentConnectTime(TournamentsProperties.GetInt("TM_ConnectTime").Value);
 				        List<GSData> TournamentsList = TournamentsProperties.GetGSDataList("TM_List");
@@ -281,7 +281,7 @@ public class UserManager : MonoBehaviour
 		});
 	}
 
-	public void GetTornamentNotificationsCount(Action<int> _Callback)
+	public void GetTournamentNotificationsCount(Action<int> _Callback)
 	{	
 		if (IsFBLoggedIn() == false)
 		{
@@ -424,9 +424,9 @@ public class UserManager : MonoBehaviour
 			return;
 		}
 		
-		if (m_CasheAvatars.ContainsKey (_FBId) == true)
+		if (m_CacheAvatars.ContainsKey (_FBId) == true)
 		{
-			_Callback (m_CasheAvatars [_FBId]);
+			_Callback (m_CacheAvatars [_FBId]);
 		}
 		else
 		{
@@ -481,7 +481,7 @@ public class UserManager : MonoBehaviour
 		m_CurrentTournamentBet = _CurrentTournamentBet;
 	}
 
-	public void SetTournamentSpunCount(int _SpinCount)
+	public void SetTournamentSpinCount(int _SpinCount)
 	{
 		m_TournamentSpinCount = _SpinCount;
 	}
@@ -548,9 +548,9 @@ public class UserManager : MonoBehaviour
         }
 	}
 
-	public void SetPreviorsScene(string _PreviorsScene)
+	public void SetPreviousScene(string _PreviousScene)
 	{
-		m_PreviorsScene = _PreviorsScene;
+		m_PreviousScene = _PreviousScene;
 	}
 
 	public void SetTournamentGroupID(int _TournamentGroupID)
@@ -575,7 +575,7 @@ public class UserManager : MonoBehaviour
 		return m_CurrentTournamentBet;
 	}
 
-	public int GetTournamentSpunCount()
+	public int GetTournamentSpinCount()
 	{
 		return m_TournamentSpinCount;
 	}
@@ -612,9 +612,9 @@ public class UserManager : MonoBehaviour
 		return m_RewardDay;
 	}
 
-	public string GetPreviorsScene()
+	public string GetPreviousScene()
 	{
-		return m_PreviorsScene;
+		return m_PreviousScene;
 	}
 
 	public int GetTournamentGroupID()
@@ -640,7 +640,7 @@ public class UserManager : MonoBehaviour
 			}
 			
 			Sprite Avatar = Sprite.Create(tempPic, new Rect(0.0f, 0.0f, tempPic.width, tempPic.height), new Vector2(0.5f, 0.5f), 100.0f);
-			m_CasheAvatars[_FBId] = Avatar;
+			m_CacheAvatars[_FBId] = Avatar;
 			_Callback (Avatar);
 	}
 

@@ -120,7 +120,7 @@ public class JobTests
         TestApp.Open("Lobby");
         TestApp.Tap("FreeCreditsButton");
         Assert.Equal("FreeCredits", Engine.CurrentScene);
-        Assert.Null(UserManager.Instance.GetPreviorsScene());
+        Assert.Null(UserManager.Instance.GetPreviousScene());
 
         TestApp.Open("Lobby");
         TestApp.Tap("LeaderboardButton");
