@@ -100,7 +100,7 @@ public class CAdsSystem : MonoBehaviour
 
     private int m_ChangeBannerPeriod = 0;
 
-    private float d_AdmobShowLastTime = 0.0f;
+    private float m_AdmobShowLastTime = 0.0f;
 
     /// <summary>
     /// Reads the property lists only once, so CAdsSystemProperties must be filled first. Names that
@@ -402,7 +402,7 @@ public class CAdsSystem : MonoBehaviour
 
             case EBannerType.BT_AdMob:
                 SetDebugText("Admob.Instance().showBannerRelative");
-                d_AdmobShowLastTime = Time.realtimeSinceStartup;
+                m_AdmobShowLastTime = Time.realtimeSinceStartup;
                 admob.Admob.Instance().showBannerRelative(new admob.AdSize(m_BannerWidth, m_BannerHeight), AdPosition.TOP_CENTER, 0, "defaultBanner");
                 break;
         }
@@ -487,7 +487,7 @@ public class CAdsSystem : MonoBehaviour
         {
             return EBannerType.BT_AdMob;
         }
-        else if (_BannerID == CAdsSystemProperties.BannerMobFoxtID)
+        else if (_BannerID == CAdsSystemProperties.BannerMobFoxID)
         {
             return EBannerType.BT_MobFox;
         }

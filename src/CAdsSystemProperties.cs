@@ -18,7 +18,7 @@ public class CAdsSystemProperties : CSingleton<CAdsSystemProperties>
     /// renamed value must change on both sides.
     /// </summary>
     public static string BannerAdMobID = "AdMob";
-    public static string BannerMobFoxtID = "MobFox";
+    public static string BannerMobFoxID = "MobFox";
     public static string InterChartboostID = "ChartboostDefault";
     public static string InterFacebookAdsID = "Facebook";
     public static string VideoAppLovinID = "AppLovin";
@@ -49,7 +49,7 @@ public class CAdsSystemProperties : CSingleton<CAdsSystemProperties>
         m_ChangeBannerPeriod = ChangeBannerPeriod;
 
         m_Banners.Add(BannerAdMobID);
-        m_Banners.Add(BannerMobFoxtID);
+        m_Banners.Add(BannerMobFoxID);
         m_StartSlot.Add(InterChartboostID);
         m_StartSlot.Add(InterFacebookAdsID);
         m_AfterBonus.Add(VideoAppLovinID);

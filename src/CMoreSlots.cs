@@ -226,11 +226,11 @@ public class CMoreSlots : MonoBehaviour
 
         if (bNeedSave)
         {
-            this.SavStoreMoreSlotList();
+            this.SaveStoreMoreSlotList();
         }
     }
 
-    private void SavStoreMoreSlotList()
+    private void SaveStoreMoreSlotList()
     {
         BinaryFormatter bf      = new BinaryFormatter();
         FileStream      file    = File.Create(Application.persistentDataPath + "/moreslots.dat");
@@ -252,7 +252,7 @@ public class CMoreSlots : MonoBehaviour
         return sResult;
     }
 
-    IEnumerator LoadOneImageFromGamepark(string SourceUrl, string DestFileName)
+    IEnumerator LoadOneImageFromGameSpark(string SourceUrl, string DestFileName)
     {
         Texture2D texture     = new Texture2D(2,2);
         WWW       tw          = new WWW(SourceUrl);
@@ -268,7 +268,7 @@ public class CMoreSlots : MonoBehaviour
             byte[] bytes = texture.EncodeToPNG();
             File.WriteAllBytes(DestFileName, bytes);
             SelectedSlotRec.PicUrl = SourceUrl;
-            this.SavStoreMoreSlotList();
+            this.SaveStoreMoreSlotList();
         }
         else
         {
@@ -361,10 +361,10 @@ public class CMoreSlots : MonoBehaviour
                     {
                         bool bNeedLoadPic  = false;
 
-                        int ptml_url    = SelectedSlotRec.PicUrl.IndexOf("?");
+                        int pic_url_pos = SelectedSlotRec.PicUrl.IndexOf("?");
                         int response_pos= response_file.Url.IndexOf("?");
 
-                        if (ptml_url != -1 && response_pos != -1 && SelectedSlotRec.PicUrl.Substring(0, ptml_url) != response_file.Url.Substring(0, response_pos))
+                        if (pic_url_pos != -1 && response_pos != -1 && SelectedSlotRec.PicUrl.Substring(0, pic_url_pos) != response_file.Url.Substring(0, response_pos))
                         {
                             bNeedLoadPic = true;
                         }
@@ -399,7 +399,7 @@ public class CMoreSlots : MonoBehaviour
 
     private IEnumerator NeedLoadImageFromGameSpark(string PicUrl)
     {
-        yield return StartCoroutine(this.LoadOneImageFromGamepark(
+        yield return StartCoroutine(this.LoadOneImageFromGameSpark(
             PicUrl, Application.persistentDataPath + "/" + SelectedSlotRec.FileNameKey + ".pc"));
         this.LoadImageFromFile();
     }
