@@ -187,7 +187,7 @@ public class CLobby : MonoBehaviour
 
     public void CheatSetCredits()
     {
-        UserManager.Instance.SaveUserStates(1000);
+        UserManager.Instance.SaveUserStates(DefaultCredits);
     }
 
     void OnApplicationPause(bool pauseStatus)

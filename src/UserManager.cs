@@ -82,7 +82,7 @@ public class UserManager : MonoBehaviour
 	private string m_CurrentTournamentType;
 	private CCurrentTournamentData m_CurrentTournament;
 	private int m_RewardDay = 1;
-	private int m_LinesCount = 15;
+	private int m_LinesCount = CSlotMachine.DefaultLinesCount;
 	private int m_BetIndex = 0;
 	private int m_WinSum = 0;
 	private string m_PreviousScene;
