@@ -29,8 +29,8 @@ public class CFreeCredits: MonoBehaviour
     public GameObject NoInternetPanel = null;
     private GameObject CurrentShowedPanel = null;
 
-    private float TabJoyConnectionTimeCurrent = 0f;
-    private float TabJoyConnectionQtyCurrent = 0;
+    private float TapjoyConnectionTimeCurrent = 0f;
+    private float TapjoyConnectionQtyCurrent = 0;
 
     private AudioSource m_Audio;
     private int m_Credits;
@@ -46,8 +46,8 @@ public class CFreeCredits: MonoBehaviour
     public float CreditsDeltaFactor = 10.0f;
     public float ExitTimeout = 0.5f;
 
-    private float TabJoyConnectionTimeLimit = 5f;
-    private float TabJoyConnectionQtyLimit = 2;
+    private float TapjoyConnectionTimeLimit = 5f;
+    private float TapjoyConnectionQtyLimit = 2;
 
     private float TapjoyUpdateTime = 4f;
 
@@ -63,7 +63,7 @@ public class CFreeCredits: MonoBehaviour
         espNoInternet
     }
 
-    private enum EnumTabJoyTypeAds
+    private enum EnumTapjoyTypeAds
     {
         espNone = 0,
         Video,
@@ -71,7 +71,7 @@ public class CFreeCredits: MonoBehaviour
     }
 
     private EnumShowedPanel ShowPanelState = EnumShowedPanel.espNone;
-    private EnumTabJoyTypeAds TabJoyTypeAds = EnumTabJoyTypeAds.espNone;    
+    private EnumTapjoyTypeAds TapjoyTypeAds = EnumTapjoyTypeAds.espNone;    
 
     void Start()
     {	
@@ -86,7 +86,7 @@ public class CFreeCredits: MonoBehaviour
         SetCreditsText(m_Credits);
 		
         ShowPanelState = EnumShowedPanel.espNone;
-        TabJoyTypeAds = EnumTabJoyTypeAds.espNone;
+        TapjoyTypeAds = EnumTapjoyTypeAds.espNone;
 
         if (DebugText != null)
         {
@@ -143,17 +143,17 @@ public class CFreeCredits: MonoBehaviour
             }
         }  
 
-        if (ShowPanelState == EnumShowedPanel.espLoading && TabJoyTypeAds != EnumTabJoyTypeAds.espNone)
+        if (ShowPanelState == EnumShowedPanel.espLoading && TapjoyTypeAds != EnumTapjoyTypeAds.espNone)
         {
-            TabJoyConnectionTimeCurrent += Time.deltaTime;
-            if (TabJoyConnectionTimeCurrent >= TabJoyConnectionTimeLimit)
+            TapjoyConnectionTimeCurrent += Time.deltaTime;
+            if (TapjoyConnectionTimeCurrent >= TapjoyConnectionTimeLimit)
             {
-                if (TabJoyConnectionQtyCurrent < TabJoyConnectionQtyLimit)
+                if (TapjoyConnectionQtyCurrent < TapjoyConnectionQtyLimit)
                 {
-                    TabJoyConnectionTimeCurrent = 0f;
-                    ++TabJoyConnectionQtyCurrent;
-                    SetDebugText("RECONECT...." + TabJoyConnectionQtyCurrent);
-                    if (TabJoyTypeAds == EnumTabJoyTypeAds.Video)
+                    TapjoyConnectionTimeCurrent = 0f;
+                    ++TapjoyConnectionQtyCurrent;
+                    SetDebugText("RECONECT...." + TapjoyConnectionQtyCurrent);
+                    if (TapjoyTypeAds == EnumTapjoyTypeAds.Video)
                     {
                         SetDebugText("TJPlacement.CreatePlacement('Video')");
                         TJPlacement VideoPlacement = TJPlacement.CreatePlacement("Video");
@@ -163,7 +163,7 @@ public class CFreeCredits: MonoBehaviour
                             VideoPlacement.RequestContent();
                         }
                     }
-                    if (TabJoyTypeAds == EnumTabJoyTypeAds.GetOffer)
+                    if (TapjoyTypeAds == EnumTapjoyTypeAds.GetOffer)
                     {
                         SetDebugText("TJPlacement.CreatePlacement('Offer');");
                         TJPlacement OfferPlacement = TJPlacement.CreatePlacement("Offer");
@@ -257,7 +257,7 @@ public class CFreeCredits: MonoBehaviour
         {
             SetDebugText("VideoPlacement.RequestContent();");
 
-            TabJoyTypeAds = EnumTabJoyTypeAds.Video;
+            TapjoyTypeAds = EnumTapjoyTypeAds.Video;
             ShowLockPanel(EnumShowedPanel.espLoading);
             VideoPlacement.RequestContent();
         }        
@@ -271,7 +271,7 @@ public class CFreeCredits: MonoBehaviour
         if (OfferPlacement != null)
         {
             SetDebugText("OfferPlacement.RequestContent();");
-            TabJoyTypeAds = EnumTabJoyTypeAds.GetOffer;
+            TapjoyTypeAds = EnumTapjoyTypeAds.GetOffer;
             ShowLockPanel(EnumShowedPanel.espLoading);
             OfferPlacement.RequestContent();
         }
@@ -491,8 +491,8 @@ public class CFreeCredits: MonoBehaviour
             case EnumShowedPanel.espLoading:
             {
                 CurrentShowedPanel = LoadingPanel;
-                TabJoyConnectionTimeCurrent = 0f;
-                TabJoyConnectionQtyCurrent = 0f;
+                TapjoyConnectionTimeCurrent = 0f;
+                TapjoyConnectionQtyCurrent = 0f;
             }
             break;
 
@@ -533,7 +533,7 @@ public class CFreeCredits: MonoBehaviour
             return;
         }
         ShowPanelState = EnumShowedPanel.espNone;        
-        TabJoyTypeAds = EnumTabJoyTypeAds.espNone;
+        TapjoyTypeAds = EnumTapjoyTypeAds.espNone;
         CurrentShowedPanel.SetActive(false);
         CurrentShowedPanel = null;
     }
