@@ -95,7 +95,7 @@ public class CLobby : MonoBehaviour
                             }
                             else
                             {
-                                m_LoginManager.GuestAutorization((IsGuestLoggedIn) =>
+                                m_LoginManager.GuestAuthorization((IsGuestLoggedIn) =>
                                 {
                                     Init(IsGuestLoggedIn);
 
@@ -107,7 +107,7 @@ public class CLobby : MonoBehaviour
             }
             else
             {
-                m_LoginManager.GuestAutorization((IsGuestLoggedIn) =>
+                m_LoginManager.GuestAuthorization((IsGuestLoggedIn) =>
                 {
                     Init(IsGuestLoggedIn);
 

@@ -34,7 +34,7 @@ public class LoginManager : MonoBehaviour
         });
     }
 
-    public void GuestAutorization(Action<bool> _Callback)
+    public void GuestAuthorization(Action<bool> _Callback)
     {
         new DeviceAuthenticationRequest().Send((response) =>
         {
