@@ -114,7 +114,7 @@ public class CSlotMachine : MonoBehaviour
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredBool m_IsBonusGameActive          = false;
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredInt m_BonusIconType               = -1;
 	private CodeStage.AntiCheat.ObscuredTypes.ObscuredInt m_BonusSpinCount              = 0;
-	private bool m_WasBonusGamePlaying       = false;
+	private bool m_WasBonusGamePlaying      = false;
 	private bool m_IsRiskGameActive         = false;
     private int m_ScatterCount              = 0;
     private bool m_CanContinueSpin          = false;
